@@ -1,0 +1,308 @@
+using Microsoft.Win32;
+using System;
+
+namespace Weltera.Activation
+{
+    public class RegEdit : IEdit
+    {
+        // Fields
+        private Microsoft.Win32.RegistryKey GlobalReg;
+        private static string DefaultRegKeyPath = "software\\Weltera";
+
+        // Methods
+        private void CreateSubKey(string KeyPath, bool LocalMachine)
+        {
+            Microsoft.Win32.RegistryKey reg;
+            if (LocalMachine)
+            {
+                reg = Microsoft.Win32.Registry.LocalMachine;
+            }
+            else
+            {
+                reg = Microsoft.Win32.Registry.CurrentUser;
+            }
+            string path = "";
+            string FileName = "";
+            try
+            {
+                path = KeyPath.Substring(0, KeyPath.LastIndexOf('\\'));
+                FileName = KeyPath.Substring(KeyPath.LastIndexOf('\\') + 1);
+                this.GlobalReg = reg.OpenSubKey(path, true);
+                this.GlobalReg.CreateSubKey(FileName);
+                this.GlobalReg.Close();
+            }
+            catch (NullReferenceException e1)
+            {
+                if (path.Length > 0)
+                {
+                    this.CreateSubKey(path, LocalMachine);
+                }
+                this.GlobalReg = reg.OpenSubKey(path, true);
+                this.GlobalReg.CreateSubKey(FileName);
+                this.GlobalReg.Close();
+                string welcome = e1.Message.Trim();
+            }
+            catch (System.Security.SecurityException ex)
+            {
+                ErrorReport(ex.Message.ToString());
+            }
+            catch
+            {
+            }
+        }
+        public bool DeleteSubKey(string KeyPath, bool LocalMachine)
+        {
+            bool val = false;
+            Microsoft.Win32.RegistryKey reg;
+            if (LocalMachine)
+            {
+                reg = Microsoft.Win32.Registry.LocalMachine;
+            }
+            else
+            {
+                reg = Microsoft.Win32.Registry.CurrentUser;
+            }
+            try
+            {
+                this.GlobalReg.DeleteSubKey(KeyPath);
+                val = true;
+            }
+            catch (NullReferenceException e1)
+            {
+                string welcome = e1.Message.Trim();
+                return false;
+            }
+            catch (System.Security.SecurityException ex)
+            {
+                ErrorReport(ex.Message.ToString());
+            }
+            catch
+            {
+            }
+            return val;
+        }
+        public bool DeleteValue(string KeyPath, string EntryName, bool LocalMachine)
+        {
+            bool val = false;
+            Microsoft.Win32.RegistryKey reg;
+            if (LocalMachine)
+            {
+                reg = Microsoft.Win32.Registry.LocalMachine;
+            }
+            else
+            {
+                reg = Microsoft.Win32.Registry.CurrentUser;
+            }
+            try
+            {
+                this.GlobalReg = reg.OpenSubKey(KeyPath, true);
+                if (this.GlobalReg != null)
+                {
+                    this.GlobalReg.DeleteValue(EntryName);
+                    val = true;
+                    this.GlobalReg.Close();
+                }
+            }
+            catch (NullReferenceException e1)
+            {
+                string welcome = e1.Message.Trim();
+                return false;
+            }
+            catch (System.Security.SecurityException ex)
+            {
+                ErrorReport(ex.Message.ToString());
+            }
+            catch
+            {
+            }
+            return val;
+        }
+        private void ErrorReport(string ex)
+        {
+             logrotate.catchError(ex);
+        }
+        private string getFileName(string data)
+        {
+            return data.Substring(data.LastIndexOf("\\") + 1);
+        }
+        public string[] GetNames(string KeyPath, bool LocalMachine)
+        {
+            string[] val = null;
+            Microsoft.Win32.RegistryKey reg;
+            if (LocalMachine)
+            {
+                reg = Microsoft.Win32.Registry.LocalMachine;
+            }
+            else
+            {
+                reg = Microsoft.Win32.Registry.CurrentUser;
+            }
+            try
+            {
+                this.GlobalReg = reg.OpenSubKey(KeyPath, true);
+                if (this.GlobalReg != null)
+                {
+                    val = this.GlobalReg.GetValueNames();
+                    this.GlobalReg.Close();
+                }
+            }
+            catch (NullReferenceException e1)
+            {
+                string welcome = e1.Message.Trim();
+                return null;
+            }
+            catch (System.Security.SecurityException ex)
+            {
+                ErrorReport(ex.Message.ToString());
+            }
+            catch
+            {
+            }
+            return val;
+        }
+        private string getPathLocation(string data)
+        {
+            return data.Substring(0, data.LastIndexOf("\\"));
+        }
+        public object Read(string Name)
+        {
+            string KeyPath = DefaultRegKeyPath;
+            if (Name.Contains("\\"))
+            {
+                KeyPath = getPathLocation(Name);
+                Name = getFileName(Name);
+            }
+            return Read(KeyPath, Name, true);
+        }
+        public object Read(string KeyPath, string EntryName, bool LocalMachine)
+        {
+            object val = null;
+            Microsoft.Win32.RegistryKey reg;
+            if (LocalMachine)
+            {
+                reg = Microsoft.Win32.Registry.LocalMachine;
+            }
+            else
+            {
+                reg = Microsoft.Win32.Registry.CurrentUser;
+            }
+            try
+            {
+                this.GlobalReg = reg.OpenSubKey(KeyPath, true);
+                if (this.GlobalReg != null)
+                {
+                    val = this.GlobalReg.GetValue(EntryName);
+                    this.GlobalReg.Close();
+                }
+            }
+            catch (NullReferenceException e1)
+            {
+                string welcome = e1.Message.Trim();
+                return null;
+            }
+            catch (System.Security.SecurityException ex)
+            {
+                ErrorReport(ex.Message.ToString());
+            }
+            catch
+            {
+            }
+            return val;
+        }
+        public RegistryValueKind RegValueKind(string KeyPath, string EntryName, bool LocalMachine)
+        {
+            Microsoft.Win32.RegistryKey reg;
+            Microsoft.Win32.RegistryValueKind val = RegistryValueKind.Unknown;
+            if (LocalMachine)
+            {
+                reg = Microsoft.Win32.Registry.LocalMachine;
+            }
+            else
+            {
+                reg = Microsoft.Win32.Registry.CurrentUser;
+            }
+            try
+            {
+                this.GlobalReg = reg.OpenSubKey(KeyPath, true);
+                if (this.GlobalReg != null)
+                {
+                    val = this.GlobalReg.GetValueKind(EntryName);
+                    this.GlobalReg.Close();
+                }
+            }
+            catch (NullReferenceException e1)
+            {
+                string welcome = e1.Message.Trim();
+            }
+            catch (System.Security.SecurityException ex)
+            {
+                ErrorReport(ex.Message.ToString());
+            }
+            catch
+            {
+            }
+            return val;
+        }
+        public void Write(string Name, object data)
+        {
+            string KeyPath = DefaultRegKeyPath;
+            if (Name.Contains("\\"))
+            {
+                KeyPath = getPathLocation(Name);
+                Name = getFileName(Name);
+            }
+            this.Write(KeyPath, Name, data, true);
+        }
+        public void Write(string KeyPath, string EntryName, object data, bool LocalMachine)
+        {
+            if (KeyPath.LastIndexOf('\\') == KeyPath.Length - 1)
+            {
+                KeyPath = KeyPath.Substring(0, KeyPath.Length - 1);
+            }
+            Microsoft.Win32.RegistryKey reg;
+            string path = KeyPath.Substring(0, KeyPath.LastIndexOf('\\'));
+            string FileName = KeyPath.Substring(KeyPath.LastIndexOf('\\') + 1);
+            if (LocalMachine)
+            {
+                reg = Microsoft.Win32.Registry.LocalMachine;
+            }
+            else
+            {
+                reg = Microsoft.Win32.Registry.CurrentUser;
+            }
+            try
+            {
+                this.GlobalReg = reg.OpenSubKey(KeyPath, true);
+                if (this.GlobalReg != null)
+                {
+                    this.GlobalReg.SetValue(EntryName, data);
+                    this.GlobalReg.Close();
+                }
+                else
+                {
+                    this.GlobalReg = reg.OpenSubKey(path, true);
+                    this.GlobalReg.CreateSubKey(FileName).SetValue(EntryName, data);
+                    this.GlobalReg.Close();
+                }
+            }
+            catch (NullReferenceException ex)
+            {
+                if (path.Length > 0)
+                {
+                    this.CreateSubKey(path, LocalMachine);
+                }
+                this.GlobalReg = reg.OpenSubKey(path, true);
+                this.GlobalReg.CreateSubKey(FileName).SetValue(EntryName, data);
+                this.GlobalReg.Close();
+                ex.Message.Trim();
+            }
+            catch (System.Security.SecurityException er1)
+            {
+                ErrorReport(er1.Message.ToString());
+            }
+            catch
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,505 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Security.Permissions;
+using System.Text;
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Administration;
+using Microsoft.SharePoint.WebControls;
+using Microsoft.SharePoint.Utilities;
+using System.Web.UI;
+using Microsoft.SharePoint.Security;
+
+namespace TalleNo.DataSource
+{
+    /// <summary>
+    /// Data source view over one SharePoint list, configured entirely through its
+    /// WelteraDataSource owner; every operation opens the web, runs a list query by item ID or by
+    /// the owner's filters, then closes the web.
+    /// </summary>
+    public class WelteraDataSourceView : DataSourceView, IStateManager
+    {
+        #region instance fields
+        WelteraDataSource dataSourceOwner;
+        #endregion
+
+        #region constructors
+        /// <summary>
+        /// The owner must be a WelteraDataSource, otherwise construction throws, so
+        /// dataSourceOwner is never null after this point.
+        /// </summary>
+        public WelteraDataSourceView(IDataSource owner, string viewName)
+            : base(owner, viewName)
+        {
+            if (owner is WelteraDataSource)
+            {
+                dataSourceOwner = (WelteraDataSource)owner;
+                // When the owner's parameters change, this view raises DataSourceViewChanged so
+                // that bound controls select again.
+                dataSourceOwner.ParametersChanged += new EventHandler(dataSourceOwner_ParametersChanged);
+            }
+            else
+                throw new Exception("Owner data source object type must be WelteraDataSource.");
+        }
+        #endregion
+
+        #region properties
+        /// <summary>
+        /// Tell if delete is allowed
+        /// </summary>
+        public override bool CanDelete
+        {
+            get
+            {
+                return dataSourceOwner.AllowDelete;
+            }
+        }
+        /// <summary>
+        /// Tell if insert is allowed
+        /// </summary>
+        public override bool CanInsert
+        {
+            get
+            {
+                return dataSourceOwner.AllowInsert;
+            }
+        }
+        /// <summary>
+        /// Pagination is available
+        /// </summary>
+        public override bool CanPage
+        {
+            get
+            {
+                return true;
+            }
+        }
+        /// <summary>
+        /// Tell if update is allowed
+        /// </summary>
+        public override bool CanUpdate
+        {
+            get
+            {
+                return dataSourceOwner.AllowUpdate;
+            }
+        }
+        /// <summary>
+        /// Tell if sort is allowed
+        /// </summary>
+        public override bool CanSort
+        {
+            get
+            {
+                return true;
+            }
+        }
+        #endregion
+
+        #region events
+        private void dataSourceOwner_ParametersChanged(object sender, EventArgs e)
+        {
+            OnDataSourceViewChanged(EventArgs.Empty);
+        }
+        #endregion
+
+        #region private methods
+        /// <summary>
+        /// Get the SPWeb, if empty use URL
+        /// </summary>
+        /// <returns></returns>
+        SPWeb GetSPWeb()
+        {
+            SPWeb web = null;
+            // In FromSPContext mode the current request's web is used, so outside a SharePoint
+            // request this throws instead of falling back to WebSiteUrl.
+            if (this.dataSourceOwner.InitialisationMode == SPWebInitialisationMode.FromSPContext)
+            {
+                //Use the sharepoint object model to get the site collection context url if needed 
+                if (SPContext.Current != null && SPContext.Current.Web != null)
+                {
+                    web = SPContext.Current.Web;
+                }
+                else
+                    throw new Exception("Can not load automatically SharePoint context. Change InitialisationMode property of the DataSource control to use explicit URL naming.");
+            }
+            else
+                web = new SPSite(this.dataSourceOwner.WebSiteUrl).OpenWeb();
+
+            return web;
+        }
+
+        /// <summary>
+        /// Get the SPList
+        /// </summary>
+        /// <param name="web"></param>
+        /// <returns></returns>
+        SPList GetSPList(SPWeb web)
+        {
+            // ListId must be a GUID string; the Guid constructor throws on any other format before
+            // the null check is reached.
+            SPList l = web.Lists[new Guid(this.dataSourceOwner.ListId)];
+            if (l == null)
+                throw new Exception("Can not load the list ID: " + this.dataSourceOwner.ListId + ". Change the ListName property of the data source.");
+
+            return l;
+        }
+        #endregion
+
+        #region overrides
+        /// <summary>
+        /// Runtime data binding
+        /// </summary>
+        /// <param name="arguments"></param>
+        /// <returns></returns>
+        protected override IEnumerable ExecuteSelect(DataSourceSelectArguments arguments)
+        {
+            // Selects list items with the view's query, or with a query built from the owner's
+            // sort and filter settings, and returns them as a DataView.
+            SPWeb web = null;
+            bool knownView = false;
+            try
+            {
+                web = GetSPWeb();
+                SPList list = GetSPList(web);
+
+                SPView view = null;
+                // If a view name is specified and the view is already loaded, take the corresponding view
+                if (this.dataSourceOwner.ViewName != string.Empty && this.dataSourceOwner.ViewName != null)
+                {
+                    try
+                    {
+                        // A 36-character name containing a dash is taken as a view GUID in its
+                        // text form; any other name is looked up by title.
+                        if (this.dataSourceOwner.ViewName.Length == 36 && this.dataSourceOwner.ViewName.Contains("-"))
+                            view = list.Views[new Guid(this.dataSourceOwner.ViewName)];
+                        else
+                            view = list.Views[this.dataSourceOwner.ViewName];
+
+                        // knownView is set only when the lookup did not throw, and it later stops
+                        // the owner's OrderBy and Where from replacing the view's own query.
+                        knownView = true;
+                    }
+                    catch
+                    {
+                    }
+                }
+                // An unknown or unset view falls back to the list's first view, which supplies the
+                // field set and default query.
+                if (view == null && list.Views.Count > 0)
+                    view = list.Views[0];
+
+                // A unknown view is needed to know fields and query - Create one
+                SPQuery query = null;
+                if (view != null)
+                    query = new SPQuery(view);
+                else query = new SPQuery();
+
+                if (arguments.TotalRowCount != -1)
+                    query.RowLimit = (uint)arguments.MaximumRows;
+                // This assignment always runs, so the row limit is always 1000 whatever
+                // MaximumRows was.
+                query.RowLimit = 1000;
+                // OrderBy Definition
+                StringBuilder orderBy = new StringBuilder();
+                orderBy.AppendLine("         <OrderBy>");
+                // sort mirrors the OrderBy as a DataView sort expression, e.g. "Title,Created
+                // DESC"; DESC follows the direction of the last field appended.
+                StringBuilder sort = new StringBuilder();
+                if (dataSourceOwner.SortField1 != string.Empty && dataSourceOwner.SortField1 != null)
+                {
+                    bool ascendingOrder = dataSourceOwner.SortWayField1 == CAMLDataSourceSortWayType.ASC;
+                    sort.Append(dataSourceOwner.SortField1);
+                    orderBy.AppendLine("         <FieldRef Name=\"" + dataSourceOwner.SortField1 + "\"  Ascending=\"" + ascendingOrder.ToString() + "\"/>");
+
+                    if (dataSourceOwner.SortField2 != string.Empty && dataSourceOwner.SortField2 != null)
+                    {
+                        sort.Append("," + dataSourceOwner.SortField2);
+                        ascendingOrder = dataSourceOwner.SortWayField2 == CAMLDataSourceSortWayType.ASC;
+                        orderBy.AppendLine("         <FieldRef Name=\"" + dataSourceOwner.SortField2 + "\"  Ascending=\"" + ascendingOrder.ToString() + "\"/>");
+                    }
+                    if (!ascendingOrder)
+                        sort.Append(" DESC");
+                }
+                else //sort by ID for datasource
+                    orderBy.AppendLine("              <FieldRef Name=\"ID\" />");
+                orderBy.AppendLine("         </OrderBy>");
+                StringBuilder whereClause = new StringBuilder();
+
+                // Where parameters take priority; QueryString and CascadeFilter apply only when
+                // there are none, and CascadeFilter is joined with QueryString by And when both
+                // are set.
+                if (this.dataSourceOwner.WhereParameters.Count > 0)
+                {
+                    orderBy.AppendLine("         <Where>");
+                    // The where parameters produce two forms: CAML for the server query and a
+                    // DataView RowFilter expression for the client-side filter.
+                    dataSourceOwner.WhereParameters.ToCAMLCode(orderBy);
+                    dataSourceOwner.WhereParameters.ToDataSourceFilter(whereClause);
+                    orderBy.AppendLine("         </Where>");
+                }
+                else if (!string.IsNullOrEmpty(this.dataSourceOwner.QueryString))
+                {
+                    orderBy.AppendLine("         <Where>");
+                    if (!string.IsNullOrEmpty(this.dataSourceOwner.CascadeFilter))
+                    {
+                        orderBy.AppendLine("         <And>");
+                        orderBy.AppendLine(this.dataSourceOwner.CascadeFilter);
+                        orderBy.AppendLine(this.dataSourceOwner.QueryString);
+                        orderBy.AppendLine("         </And>");
+                    }
+                    else
+                    {
+                        orderBy.AppendLine(this.dataSourceOwner.QueryString);
+                    }
+                    orderBy.AppendLine("         </Where>");
+
+                }
+                else if (!string.IsNullOrEmpty(this.dataSourceOwner.CascadeFilter))
+                {
+                    orderBy.AppendLine("         <Where>");
+                    orderBy.AppendLine(this.dataSourceOwner.CascadeFilter);
+                    orderBy.AppendLine("         </Where>");
+                }
+
+                if (!knownView)
+                    query.Query = orderBy.ToString();
+
+                if (this.dataSourceOwner.Fields.Count > 0)
+                {
+                    string viewFields = "";
+                    // A field with an Id is referenced by ID, otherwise by internal name.
+                    foreach (Field fld in this.dataSourceOwner.Fields)
+                    {
+                        if (!string.IsNullOrEmpty(fld.Id))
+                            viewFields += "<FieldRef ID=\"" + fld.Id + "\" />";
+                        else
+                            viewFields += "<FieldRef Name=\"" + fld.Name + "\" />";
+                    }
+                    query.ViewFields = viewFields;
+                }
+
+                SPListItemCollection sharepointItems = list.GetItems(query);
+
+                // The full table is kept on the owner before rows are skipped, so the owner sees
+                // every fetched row.
+                DataTable table = sharepointItems.GetDataTable();
+                if (table != null)
+                {
+                    //for each row from 0 to startRowIndex >> delete
+                    this.dataSourceOwner.Table = table;
+                    // Paging is emulated by removing the first StartRowIndex rows; the loop stops
+                    // removing once the table is empty, so an index beyond the row count gives an
+                    // empty view.
+                    for (int i = 0; i < arguments.StartRowIndex; i++)
+                        if (table.Rows.Count > 0)
+                            table.Rows.RemoveAt(0);
+                    DataView dataView = new DataView(table);
+                    // A grid's sort expression overrides the configured sort fields.
+                    if (arguments.SortExpression != string.Empty) //from sortable gridview
+                        dataView.Sort = arguments.SortExpression;
+                    else
+                        dataView.Sort = sort.ToString(); //from view sort criteria
+                    dataView.RowFilter = whereClause.ToString(); //always only available items
+                    return dataView;
+                }
+                else
+                    return new DataView();//ExecuteSelect() must return a DataView object
+            }
+            finally
+            {
+                // The web is closed in every case, including after an error, which also covers the
+                // web taken from SPContext.
+                if (web != null)
+                    web.Close();
+            }
+        }
+        /// <summary>
+        /// Delete list items matching keys
+        /// </summary>
+        /// <param name="keys"></param>
+        /// <param name="oldValues"></param>
+        /// <returns></returns>
+        protected override int ExecuteDelete(IDictionary keys, IDictionary oldValues)
+        {
+            // Deletes the item whose ID equals the first key value; it returns 0 when deletion is
+            // not allowed and the number of matched items otherwise.
+            if (!dataSourceOwner.AllowDelete)
+                return 0;
+
+            if (keys.Count == 0)
+                throw new Exception("Please define the DataKeyNames property on your control. Can not retrieve the sharepoint list ID column.");
+
+            SPWeb web = null;
+            try
+            {
+                web = GetSPWeb();
+                SPList list = GetSPList(web);
+
+                SPQuery query = new SPQuery();
+                StringBuilder queryContent = new StringBuilder();
+                queryContent.Append("    <Where> ");
+                queryContent.Append("      <Eq> ");
+                queryContent.Append("        <FieldRef Name=\"ID\" /> ");
+                // The key is XML-escaped so that it cannot change the structure of the CAML query.
+                queryContent.Append("        <Value Type=\"Counter\">" + System.Security.SecurityElement.Escape(Convert.ToString(keys[0])) + "</Value> ");
+                queryContent.Append("        </Eq> ");
+                queryContent.Append("    </Where> ");
+                string q = queryContent.ToString();
+                query.Query = q;
+
+                // Unsafe updates are enabled for the write only, and the finally block resets them
+                // even if Delete throws.
+                web.AllowUnsafeUpdates = true;
+                SPListItemCollection sharepointItems = list.GetItems(query);
+                foreach (SPListItem item in sharepointItems) //only one item normally
+                    item.Delete();
+                web.AllowUnsafeUpdates = false;
+
+                return sharepointItems.Count;
+            }
+            finally
+            {
+                if (web != null)
+                {
+                    web.AllowUnsafeUpdates = false;
+                    web.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// (not used)
+        /// </summary>
+        /// <param name="values"></param>
+        /// <returns></returns>
+        protected override int ExecuteInsert(IDictionary values)
+        {
+            // It returns 1 when insert is allowed, but no item is created.
+            if (!dataSourceOwner.AllowInsert)
+                return 0;
+
+            SPWeb web = null;
+            try
+            {
+                web = GetSPWeb();
+                SPList list = GetSPList(web);
+
+                SPQuery query = new SPQuery();
+                StringBuilder queryContent = new StringBuilder();
+
+                string q = queryContent.ToString();
+                query.Query = q;
+                web.AllowUnsafeUpdates = true;
+
+                web.AllowUnsafeUpdates = false;
+
+                return 1;
+            }
+            finally
+            {
+                if (web != null)
+                {
+                    web.AllowUnsafeUpdates = false;
+                    web.Close();
+                }
+            }
+        }
+        /// <summary>
+        /// Update list item matching keys
+        /// </summary>
+        /// <param name="keys"></param>
+        /// <param name="values"></param>
+        /// <param name="oldValues"></param>
+        /// <returns></returns>
+        protected override int ExecuteUpdate(
+            IDictionary keys,
+            IDictionary values,
+            IDictionary oldValues)
+        {
+            // Writes every entry of values onto the item whose ID equals the first key; dictionary
+            // keys must be field names, and it returns the number of matched items.
+            if (!dataSourceOwner.AllowUpdate)
+                return 0;
+
+            if (keys.Count == 0)
+                throw new Exception("Please define the DataKeyNames property on your control. Can not retrieve the sharepoint list ID column.");
+
+            SPWeb web = null;
+            try
+            {
+                web = GetSPWeb();
+                SPList list = GetSPList(web);
+
+                SPQuery query = new SPQuery();
+
+                StringBuilder queryContent = new StringBuilder();
+                queryContent.Append("    <Where> ");
+                queryContent.Append("      <Eq> ");
+                queryContent.Append("        <FieldRef Name=\"ID\" /> ");
+                queryContent.Append("        <Value Type=\"Counter\">" + System.Security.SecurityElement.Escape(Convert.ToString(keys[0])) + "</Value> ");
+                queryContent.Append("      </Eq> ");
+                queryContent.Append("    </Where> ");
+
+                string q = queryContent.ToString();
+                query.Query = q;
+                web.AllowUnsafeUpdates = true;
+                SPListItemCollection sharepointItems = list.GetItems(query);
+                //Only 1 item in collection
+                foreach (SPListItem item in sharepointItems)
+                {
+                    //Update item with only values
+                    foreach (DictionaryEntry pair in values)
+                        item[(string)pair.Key] = pair.Value;
+                    item.Update();
+                }
+                web.AllowUnsafeUpdates = false;
+                return sharepointItems.Count;
+            }
+            finally
+            {
+                if (web != null)
+                {
+                    web.AllowUnsafeUpdates = false;
+                    web.Close();
+                }
+            }
+        }
+
+
+        #endregion
+
+        #region IStateManager implementations
+        /// <summary>
+        /// The view has no state to save; only the tracking flag is kept, to satisfy IStateManager.
+        /// </summary>
+        bool _tracking;
+
+        bool IStateManager.IsTrackingViewState
+        {
+            get { return _tracking; }
+        }
+
+        void IStateManager.LoadViewState(object savedState)
+        {
+            LoadViewState(savedState);
+        }
+
+        object IStateManager.SaveViewState()
+        {
+            return SaveViewState();
+        }
+
+        void IStateManager.TrackViewState()
+        {
+            TrackViewState();
+        }
+
+        protected virtual void LoadViewState(object savedState) { }
+        protected virtual object SaveViewState() { return null; }
+        protected virtual void TrackViewState() { _tracking = true; }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,388 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Security;
+using Microsoft.SharePoint.WebControls;
+using Microsoft.SharePoint.Utilities;
+using DevExpress.Web.ASPxEditors;
+using DevExpress.Web.ASPxTabControl;
+using System.Web.UI.HtmlControls;
+
+namespace TalleNo
+{
+    /// <summary>
+    /// Validators read SelectedItem, so required-field checks run against the selected value.
+    /// </summary>
+    [ValidationProperty("SelectedItem")]
+    [AspNetHostingPermission(System.Security.Permissions.SecurityAction.InheritanceDemand, Level = AspNetHostingPermissionLevel.Minimal)]
+    [AspNetHostingPermission(System.Security.Permissions.SecurityAction.LinkDemand, Level = AspNetHostingPermissionLevel.Minimal)]
+    [SupportsEventValidation]
+    public class WelteraDropDownControl : BaseWelteraChoiceFieldControl
+    {
+        /// <summary>
+        /// -1 is the combo box index for no selection.
+        /// </summary>
+        private const int defSeleted = -1;  // defSeleted
+
+        private ASPxRadioButton m_radioButton1;
+
+        private ASPxRadioButton m_radioButton2;
+
+        private HtmlGenericControl m_radioButtonLabel1;
+
+        private bool m_bHasBlankChoice;
+
+        [SharePointPermission(System.Security.Permissions.SecurityAction.Demand, ObjectModel = true)]
+        protected override void CreateChildControls()
+        {
+            // With a cached field value the base control renders it and no editors are created.
+            if (base.IsFieldValueCached)
+            {
+                base.CreateChildControls();
+                return;
+            }
+            WelteraChoiceField welteraField = (WelteraChoiceField)this.Field;
+            if (welteraField != null)
+            {
+                if (base.ControlMode == SPControlMode.Display)
+                {
+                    base.CreateChildControls();
+                    return;
+                }
+
+                // The editor must exist before base.CreateChildControls, which may reference it;
+                // the base's own children are then cleared so only the controls added below
+                // render.
+                this.WelteraEdit = new DevExpress.Web.ASPxEditors.ASPxComboBox();
+
+                base.CreateChildControls();
+                this.Controls.Clear();
+
+                this.WelteraEdit.ID = "AZUxDropDown";
+                this.WelteraEdit.CssClass = "ms-RadioText";
+                this.WelteraEdit.ToolTip = SPHttpUtility.NoEncode(welteraField.Title);
+
+                if (welteraField.FillInChoice)
+                {
+                    this.WelteraEdit.ToolTip = this.WelteraEdit.ToolTip + ": " + SPHttpUtility.NoEncode(SPResource.GetString("DropDownChoiceDropDownToolTip", new object[0]));
+                }
+                if (!string.IsNullOrEmpty(welteraField.ToolTip))
+                {
+                    // A custom tooltip replaces the title-based one set above.
+                    this.WelteraCtrl.ToolTip = welteraField.ToolTip;
+                }
+
+                this.WelteraCtrl.Items.Clear();
+                    // Items are cleared first so that rebuilding on postback does not duplicate
+                    // the entries.
+                    this.WelteraCtrl.Items.AddRange(this.CollectionList);
+
+                Controls.Add(this.WelteraEdit);
+
+                //
+                // If user is allowed to specify a custom text value as well, create the radio select buttons, 
+                // fill-in textbox, etc.
+                //
+                if (welteraField.FillInChoice)
+                {
+                    this.m_radioButton1 = new ASPxRadioButton();
+                    this.m_radioButton1.ID = "DropDownButton";
+                    this.m_radioButton1.GroupName = "FillInButton";
+                    this.m_radioButton1.ToolTip = SPHttpUtility.NoEncode(welteraField.Title + ": " + SPResource.GetString("DropDownChoiceButtonToolTip", new object[0]));
+                    this.Controls.Add(this.m_radioButton1);
+                    this.m_radioButtonLabel1 = new HtmlGenericControl("label");
+                    this.m_radioButtonLabel1.Attributes["class"] = "ms-hidden";
+                    // The label's for attribute must use the radio button's client id, so the
+                    // button is created before the label.
+                    this.m_radioButtonLabel1.Attributes["for"] = this.m_radioButton1.ClientID;
+                    this.m_radioButtonLabel1.InnerHtml = SPHttpUtility.HtmlEncode(welteraField.Title + ": " + SPResource.GetString("DropDownChoiceButtonToolTip", new object[0]));
+                    this.Controls.Add(m_radioButtonLabel1);
+                    this.m_radioButton2 = new ASPxRadioButton();
+                    this.m_radioButton2.ID = "FillInButton";
+                    this.m_radioButton2.Text = SPHttpUtility.HtmlEncode(this.FillInOptionText);
+                    this.m_radioButton2.ToolTip = SPHttpUtility.NoEncode(welteraField.Title + ": " + this.FillInOptionText);
+                    this.m_radioButton2.CssClass = "ms-RadioText";
+                    this.m_radioButton2.GroupName = "FillInButton";
+                    this.Controls.Add(this.m_radioButton2);
+                    this.Controls.Add(base.FillInTextBoxControl);
+                }
+                //
+                // Set the selection as required.
+                //
+                if (null == this.Page || !this.Page.IsPostBack)
+                {
+                    this.WelteraCtrl.SelectedIndex = defSeleted;  //-1
+                    if (welteraField.FillInChoice)
+                    {
+                        this.m_radioButton1.Checked = true;
+                    }
+                }
+            }
+        }
+
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+
+            // Runs before child controls are built, so the imported titles are already among the
+            // field's choices when the combo box is filled.
+            if (this.Field is WelteraChoiceField && this.Web != null)
+            {
+                WelteraChoiceField fld = (WelteraChoiceField)(this.Field);
+
+                // Only the exact lowercase values "list" and "workflow" import anything; any other
+                // value adds nothing.
+                if (fld.ImportChoices == "list")
+                {
+                    for (int i = 0;
+                            i < this.Web.Lists.Count; i++)
+                    {
+                        fld.AddChoice(this.Web.Lists[i].Title);
+                    }
+                }
+
+                else if (fld.ImportChoices == "workflow")
+                {
+                    for (int i = 0;
+                            i < this.Web.WorkflowTemplates.Count; i++)
+                    {
+                        fld.AddChoice(this.Web.WorkflowTemplates[i].Name);
+                    }
+                }
+            }
+        }
+
+        [SharePointPermission(System.Security.Permissions.SecurityAction.Demand, ObjectModel = true)]
+        public override void Focus()
+        {
+
+            if (!base.InDesign)
+            {
+                this.EnsureChildControls();
+                if (this.WelteraEdit != null)
+                {
+                    this.WelteraCtrl.Focus();
+                }
+            }
+
+        }
+
+        protected override void RenderFieldForInput(HtmlTextWriter output)
+        {
+            WelteraChoiceField welteraField = (WelteraChoiceField)this.Field;
+
+            if (welteraField != null)
+            {
+                if (!welteraField.FillInChoice)
+                {
+                    this.WelteraCtrl.RenderControl(output);
+                    output.Write("<br/>");
+                }
+                else
+                {
+                    output.AddAttribute(HtmlTextWriterAttribute.Cellpadding, "0");
+                    output.AddAttribute(HtmlTextWriterAttribute.Cellspacing, "1");
+                    output.RenderBeginTag(HtmlTextWriterTag.Table);
+                    output.RenderBeginTag(HtmlTextWriterTag.Tr);
+                    output.RenderBeginTag(HtmlTextWriterTag.Td);
+                    this.m_radioButton1.RenderControl(output);
+                    m_radioButtonLabel1.RenderControl(output);
+                    // The attribute is queued on the writer, so it lands on the first tag the
+                    // combo box renders and selects the first radio button when clicked.
+                    output.AddAttribute("onclick", "SetChoiceOption('" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.m_radioButton1.ClientID) + "')", false);
+                    this.WelteraCtrl.RenderControl(output);
+                    output.RenderEndTag();
+                    output.RenderEndTag();
+                    output.RenderBeginTag(HtmlTextWriterTag.Tr);
+                    output.RenderBeginTag(HtmlTextWriterTag.Td);
+                    // This queued onclick is applied to the outer tag of the fill-in radio button.
+                    output.AddAttribute("onclick", "SetFocusOnControl('" + SPHttpUtility.EcmaScriptStringLiteralEncode(base.FillInTextBoxControl.ClientID) + "')", false);
+                    this.m_radioButton2.RenderControl(output);
+                    output.RenderEndTag();
+                    output.RenderEndTag();
+                    output.RenderBeginTag(HtmlTextWriterTag.Tr);
+                    output.RenderBeginTag(HtmlTextWriterTag.Td);
+                    // Three non-breaking spaces indent the fill-in text box under its radio
+                    // button.
+                    output.Write("&#160;&#160;&#160;");
+                    string setChoiceOption = "SetChoiceOption('" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.m_radioButton2.ClientID) + "')";
+                    output.AddAttribute("onclick", setChoiceOption, false);
+                    // Both clicking and focusing the text box select the fill-in radio button.
+                    output.AddAttribute("onfocus", setChoiceOption, false);
+                    base.FillInTextBoxControl.RenderControl(output);
+                    output.RenderEndTag();
+                    output.RenderEndTag();
+                    output.RenderEndTag();
+                }
+
+                base.RenderValidationMessage(output);
+            }
+        }
+
+        private void SetFirstFieldForDropDown(WelteraChoiceField fld)
+        {
+
+            int selectedIndex = this.WelteraCtrl.SelectedIndex;
+
+            // A blank first entry shifts indexes by one, so selecting it (index 0) sets no jump
+            // target, and index 2 maps to choice 1.
+            if (this.m_bHasBlankChoice)
+            {
+                if (selectedIndex == 0)
+                {
+                    return;
+                }
+                selectedIndex--;
+            }
+
+            // With nothing selected, selectedIndex is -1 here.
+            if (fld.ChoicesJumpTo[selectedIndex] != null)
+            {
+                ContextNextFieldName = fld.ChoicesJumpTo[selectedIndex];
+            }
+
+        }
+
+        internal void SetFirstFieldForNextPage()
+        {
+            this.EnsureChildControls();
+            WelteraChoiceField welteraField = (WelteraChoiceField)this.Field;
+            if (welteraField != null)
+            {
+                if (!welteraField.FillInChoice)
+                {
+                    this.SetFirstFieldForDropDown(welteraField);
+                }
+                else
+                {
+                    // Both radio branches are checked separately; in a group only one is normally
+                    // checked.
+                    if (this.m_radioButton1.Checked)
+                    {
+                        this.SetFirstFieldForDropDown(welteraField);
+                    }
+
+                    if (this.m_radioButton2.Checked && welteraField.FillinChoiceJumpTo!=null)
+                    {
+                        ContextNextFieldName = welteraField.FillinChoiceJumpTo;
+                    }
+                }
+
+
+            }
+        }
+
+
+        public override object Value
+        {
+            get
+            {
+                // Display mode returns the stored item value without building editors.
+                if (base.ControlMode == SPControlMode.Display)
+                {
+                    return base.ItemFieldValue;
+                }
+
+                WelteraChoiceField welteraField = (WelteraChoiceField)base.Field;
+
+                if (welteraField == null)
+                {
+                    return null;
+                }
+
+                EnsureChildControls();
+                if (!welteraField.FillInChoice)
+                {
+                    if (WelteraCtrl.SelectedIndex >= 0)
+                    {
+                        return WelteraCtrl.SelectedItem.Value;
+                    }
+                    return null;
+                }
+
+                if (this.m_radioButton1.Checked)
+                {
+                    if (WelteraCtrl.SelectedIndex >= 0)
+                    {
+                        return WelteraCtrl.SelectedItem.Value;
+                    }
+                    return null;
+                }
+
+                // Neither radio checked means no value.
+                if (!this.m_radioButton2.Checked)
+                {
+                    return null;
+                }
+                // Fill-in text is trimmed, so whitespace-only input becomes an empty string, not
+                // null.
+                return this.FillInTextBoxControl.Text.Trim();
+
+            }
+
+            set
+            {
+                WelteraChoiceField welteraField = (WelteraChoiceField)this.Field;
+
+                if (welteraField != null)
+                {
+                    this.EnsureChildControls();
+                    if (this.WelteraEdit != null)
+                    {
+                        if (value == null)
+                        {
+                            WelteraCtrl.SelectedIndex = -1;
+                            if (welteraField.FillInChoice)
+                            {
+                                this.m_radioButton1.Checked = true;
+                            }
+                            return;
+                        }
+
+                        string str = value.ToString();
+                        // Matching is exact and case-sensitive against the field's choices; the
+                        // combo box index is assumed to line up with the choice index.
+                        for (int i = 0; i < base.NumberOfChoices; i++)
+                        {
+                            if (str == welteraField.Choices[i])
+                            {
+                                WelteraCtrl.SelectedIndex = i;
+                                if (welteraField.FillInChoice)
+                                {
+                                    this.m_radioButton1.Checked = true;
+                                }
+                                return;
+                            }
+                        }
+                        // A value that matches no choice goes to the fill-in box when allowed,
+                        // otherwise clears the selection.
+                        if (welteraField.FillInChoice)
+                        {
+                            this.FillInTextBoxControl.Text = str;
+                            this.m_radioButton2.Checked = true;
+                            return;
+                        }
+                        WelteraCtrl.SelectedIndex = -1;
+                    }
+                }
+
+            }
+        }
+
+        /// <summary>
+        /// Typed view of the shared editor; valid only after CreateChildControls has assigned a
+        /// combo box.
+        /// </summary>
+        ASPxComboBox WelteraCtrl
+        {
+            get
+            {
+                return (ASPxComboBox)WelteraEdit;
+            }
+        }
+    }
+}

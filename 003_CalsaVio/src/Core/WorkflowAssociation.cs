@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Administration;
+using Microsoft.SharePoint.Workflow;
+
+namespace CalsaVio.Core
+{
+    public class WorkflowAssociation
+    {
+        /// <summary>
+        /// Fields are reused per call, so one instance must not serve calls from two threads.
+        /// </summary>
+        SPSite site;
+        SPWeb web;
+        SPList historyList;
+        SPList taskList;
+        String taskListName = "Workflow Tasks";
+        String historyListName = "Workflow History";
+
+        public WorkflowAssociation()
+        {
+        }
+
+        public void CreateWorkflowAssociation(String listName, String workflowTemplateName, Guid siteID)
+        {
+            using (site = new SPSite(siteID))
+            {
+                web = site.OpenWeb();
+
+
+                // Indexing by title throws ArgumentException when the list is missing; this one is
+                // not caught.
+                SPList assetRequestList = web.Lists[listName];
+
+                try
+                {
+                    historyList = web.Lists[historyListName];
+
+                }
+                catch (ArgumentException)
+                {
+                    Guid historyListId;
+                    // Missing history and task lists are created hidden so they stay out of site
+                    // navigation.
+                    historyListId = web.Lists.Add(historyListName, "", SPListTemplateType.WorkflowHistory);
+                    historyList = web.Lists[historyListId];
+                    historyList.Hidden = true;
+                    historyList.Update();
+                }
+
+                try
+                {
+                    taskList = web.Lists[taskListName];
+
+                }
+                catch (ArgumentException)
+                {
+                    Guid taskListId;
+                    taskListId = web.Lists.Add(taskListName, "", SPListTemplateType.Tasks);
+                    taskList = web.Lists[taskListId];
+                    taskList.Hidden = true;
+                    taskList.Update();
+                }
+
+                web.AllowUnsafeUpdates = true;
+                SPWorkflowTemplate template = web.WorkflowTemplates.GetTemplateByName(workflowTemplateName, System.Globalization.CultureInfo.CurrentCulture);
+
+                // The association is named after the template, so a repeat call adds a second
+                // association of the same name.
+                SPWorkflowAssociation wfAssociation = SPWorkflowAssociation.CreateListAssociation(template, template.Name, taskList, historyList);
+                wfAssociation.AllowManual = true;
+                // Starts on item creation only, not on edits; users can also start it by hand.
+                wfAssociation.AutoStartCreate = true;
+                wfAssociation.AutoStartChange = false;
+                assetRequestList.WorkflowAssociations.Add(wfAssociation);
+                wfAssociation.Enabled = true;
+
+                assetRequestList.Update();
+                web.AllowUnsafeUpdates = false;
+            }
+        }
+
+        public void RemoveWorkflowAssociationFromList(String listName, String workflowName, Guid siteID)
+        {
+            using (site = new SPSite(siteID))
+            {
+                web = site.OpenWeb();
+                web.AllowUnsafeUpdates = true;
+                SPList rfcList = web.Lists[listName];
+
+                // Always the first association is removed; workflowName is not consulted, and an
+                // empty collection throws.
+                rfcList.WorkflowAssociations.Remove(rfcList.WorkflowAssociations[0]);
+
+                    rfcList.Update();
+                    web.AllowUnsafeUpdates = false;
+                    web.Dispose();
+            }
+        }
+
+        public void UpdateWorkflowAssociation(String listName, Guid siteID)
+        {
+            using (site = new SPSite(siteID))
+            {
+                web = site.OpenWeb();
+            
+                web.AllowUnsafeUpdates = true;
+                SPList rfcList = web.Lists[listName];
+
+                // Only the first association is re-saved.
+                rfcList.WorkflowAssociations.Update(rfcList.WorkflowAssociations[0]);
+
+                rfcList.Update();
+                web.AllowUnsafeUpdates = false;
+                web.Dispose();
+            }
+        }
+
+    }
+}
