@@ -64,7 +64,7 @@ namespace Weltera.Activation
             }
             try
             {
-                this.GlobalReg.DeleteSubKey(KeyPath);
+                reg.DeleteSubKey(KeyPath);
                 val = true;
             }
             catch (NullReferenceException e1)
