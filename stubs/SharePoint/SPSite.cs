@@ -19,7 +19,6 @@ namespace Microsoft.SharePoint.Administration
 
     public partial class SPFarm
     {
-        public static readonly SPFarm Local = new SPFarm();
         internal readonly List<SPSite> Sites = new List<SPSite>();
         readonly List<SPWebApplication> webApps = new List<SPWebApplication>();
 
@@ -78,10 +77,12 @@ namespace Microsoft.SharePoint.Administration
         /// <summary>The SMS service account; none until one is set.</summary>
         public SPMobileMessagingAccount OutboundSmsServiceAccount { get; set; }
 
-        /// <summary>The IIS folder is this machine's folder set as SHAREPOINT_IISPATH.</summary>
+        /// <summary>The IIS folder is this machine's folder set as SHAREPOINT_IISPATH, holding App_GlobalResources as a web application's does.</summary>
         public SPIisSettings GetIisSettingsWithFallback(SPUrlZone zone)
         {
-            return new SPIisSettings(new DirectoryInfo(StandInSettings.Get("IisPath", AppDomain.CurrentDomain.BaseDirectory)));
+            DirectoryInfo path = new DirectoryInfo(StandInSettings.Get("IisPath", AppDomain.CurrentDomain.BaseDirectory));
+            path.CreateSubdirectory("App_GlobalResources");
+            return new SPIisSettings(path);
         }
     }
 

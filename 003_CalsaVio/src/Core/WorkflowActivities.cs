@@ -188,8 +188,8 @@ namespace CalsaVio.Core
             // iterate the words
             foreach (string s in words)
             {
-                // add the word to current chunk if it still fits in 132 chars
-                if (s.Length + sbCurrent.Length <= 132)
+                // add the word to current chunk if it still fits in 132 chars, with its space
+                if (s.Length + sbCurrent.Length < 132)
                 {
                     sbCurrent.Append(s + " ");
                 }

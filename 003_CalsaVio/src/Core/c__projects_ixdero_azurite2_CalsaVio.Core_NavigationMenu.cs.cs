@@ -80,9 +80,9 @@ namespace CalsaVio.Core
                     for (int i = 1; i < nmenu.Length; i++)
                     {
                         // Child URLs are prefixed with the web's server-relative URL, e.g.
-                        // "/sites/hr" + "/Lists/News" gives "/sites/hr/Lists/News". The heading
-                        // URL is used as given.
-                        SPNavigationNode child = new SPNavigationNode(l.Trans(nmenu[i].Text, DRF, lang), root.ServerRelativeUrl + nmenu[i].Url, true);
+                        // "/sites/hr" + "/Lists/News" gives "/sites/hr/Lists/News" (the root web's
+                        // "/" adds nothing). The heading URL is used as given.
+                        SPNavigationNode child = new SPNavigationNode(l.Trans(nmenu[i].Text, DRF, lang), root.ServerRelativeUrl.TrimEnd('/') + nmenu[i].Url, true);
                         node.Children.AddAsLast(child);
                     }
                     node.Update();

@@ -1,0 +1,97 @@
+// Stand-in for DevExpress's ASP.NET grid lookup: a read-only text input showing the chosen rows
+// (TextFormatString over the visible data columns; several rows joined by MultiTextSeparator) over
+// its grid, which is rendered open below it. The grid binds to the lookup's DataSourceID.
+using System.Linq;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace DevExpress.Web.ASPxGridLookup
+{
+    using DevExpress.Web.ASPxClasses;
+    using DevExpress.Web.ASPxGridView;
+
+    public enum GridLookupSelectionMode { Single, Multiple }
+
+    [ParseChildren(true), PersistChildren(false)]
+    public class ASPxGridLookup : WebControl, INamingContainer
+    {
+        private readonly ASPxGridView grid = new ASPxGridView { ID = "GV" };
+
+        public ClientSideEvents ClientSideEvents { get; } = new ClientSideEvents();
+        public GridLookupSelectionMode SelectionMode { get; set; }
+        public string TextFormatString { get; set; }
+        public string MultiTextSeparator { get; set; }
+        /// <summary>Kept only: there is no client-side object.</summary>
+        public string ClientInstanceName { get; set; }
+
+        public ASPxGridView GridView
+        {
+            get
+            {
+                EnsureChildControls();
+                return grid;
+            }
+        }
+
+        public GridViewColumnCollection Columns { get { return GridView.Columns; } }
+
+        public string KeyFieldName
+        {
+            get { return grid.KeyFieldName; }
+            set { grid.KeyFieldName = value; }
+        }
+
+        public string DataSourceID
+        {
+            get { return grid.DataSourceID; }
+            set { grid.DataSourceID = value; }
+        }
+
+        /// <summary>The grid's templates (its status bar).</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public GridViewTemplates Templates { get { return grid.Templates; } }
+
+        /// <summary>The focused row, or in Multiple mode the selected rows, as text.</summary>
+        public string Text
+        {
+            get
+            {
+                string[] fields = grid.Columns.OfType<GridViewDataColumn>().Where(c => c.Visible).Select(c => c.FieldName).ToArray();
+                if (SelectionMode == GridLookupSelectionMode.Multiple)
+                    return string.Join(MultiTextSeparator ?? ", ", grid.GetSelectedFieldValues(fields).Select(v => RowText(v, fields.Length)));
+                int focused = grid.FocusedRowIndex;
+                return focused < 0 ? "" : RowText(grid.GetRowValues(focused, fields), fields.Length);
+            }
+        }
+
+        private string RowText(object values, int count)
+        {
+            if (count == 0) return "";
+            object[] args = count == 1 ? new[] { values } : (object[])values;
+            return string.Format(string.IsNullOrEmpty(TextFormatString) ? "{0}" : TextFormatString, args);
+        }
+
+        protected override void CreateChildControls() { Controls.Add(grid); }
+
+        public override void DataBind()
+        {
+            EnsureChildControls();
+            base.DataBind();
+        }
+
+        protected override HtmlTextWriterTag TagKey { get { return HtmlTextWriterTag.Div; } }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            writer.AddAttribute(HtmlTextWriterAttribute.Type, "text");
+            writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID + "_I");
+            writer.AddAttribute(HtmlTextWriterAttribute.ReadOnly, "readonly");
+            writer.AddAttribute(HtmlTextWriterAttribute.Value, Text);
+            ClientSideEvents.AddAttributes(writer);
+            writer.RenderBeginTag(HtmlTextWriterTag.Input);
+            writer.RenderEndTag();
+            grid.RenderControl(writer);
+            ClientSideEvents.RenderInit(writer, ClientID);
+        }
+    }
+}
