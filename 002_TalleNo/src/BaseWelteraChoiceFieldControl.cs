@@ -10,7 +10,6 @@ using Microsoft.SharePoint.Security;
 using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.Utilities;
 using System.Web.UI.WebControls;
-using TalleNo.Util;
 using DevExpress.Web.ASPxEditors;
 
 namespace TalleNo

@@ -16,7 +16,6 @@ using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.WebPartPages;
 using Microsoft.SharePoint.Security;
 using Microsoft.SharePoint.Administration;
-using Microsoft.SharePoint.ApplicationPages;
 using DevExpress.Web.ASPxEditors;
 
 namespace TalleNo

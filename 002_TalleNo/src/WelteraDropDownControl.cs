@@ -9,7 +9,6 @@ using Microsoft.SharePoint.Security;
 using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.Utilities;
 using DevExpress.Web.ASPxEditors;
-using DevExpress.Web.ASPxTabControl;
 using System.Web.UI.HtmlControls;
 
 namespace TalleNo

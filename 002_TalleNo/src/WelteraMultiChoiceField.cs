@@ -6,7 +6,6 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.Security;
 using Microsoft.SharePoint.WebControls;
 
-using TalleNo.Util;
 
 namespace TalleNo
 {

@@ -1,10 +1,10 @@
-// Stand-in for SharePoint Server's lists, fields, items and CAML queries: a web's lists kept in
-// memory, items holding their values by field internal name (a field's title finds it too; names
-// no field has are kept as given), and GetItems evaluating a CAML Where of Eq, Neq, Lt, Gt, Leq,
-// Geq, BeginsWith, Contains, And, Or on FieldRef Name (LookupId compares a lookup's ID).
+// Stand-in for SharePoint Server's lists, items and CAML queries (fields: SPField.cs): a web's
+// lists kept in memory, items holding their values by field internal name (a field's title finds it
+// too; names no field has are kept as given), and GetItems evaluating a CAML Where of Eq, Neq, Lt,
+// Gt, Leq, Geq, BeginsWith, Contains, And, Or on FieldRef Name (LookupId compares a lookup's ID), up
+// to the query's RowLimit.
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
@@ -12,8 +12,8 @@ using Microsoft.SharePoint.Workflow;
 
 namespace Microsoft.SharePoint
 {
-    public enum SPListTemplateType { GenericList, Tasks, UserInformation, WorkflowHistory }
-    public enum SPFieldType { DateTime, Choice }
+    public enum SPListTemplateType { GenericList, Tasks, UserInformation, WorkflowHistory, DocumentLibrary, Events, Posts, CallTrack, Circulation }
+    public enum SPFieldType { DateTime, Choice, Text, Note, Boolean, Number, MultiChoice, Lookup }
 
     public partial class SPListCollection : List<SPList>
     {
@@ -61,7 +61,7 @@ namespace Microsoft.SharePoint
             ID = Guid.NewGuid();
             Title = title;
             BaseTemplate = template;
-            Fields = new SPFieldCollection();
+            Fields = new SPFieldCollection(this);
             Items = new SPListItemCollection(this);
             WorkflowAssociations = new SPWorkflowAssociationCollection();
         }
@@ -90,7 +90,7 @@ namespace Microsoft.SharePoint
         {
             XElement where = string.IsNullOrEmpty(query.Query) ? null : XElement.Parse("<Query>" + query.Query + "</Query>").Element("Where");
             SPListItemCollection result = new SPListItemCollection(this);
-            result.AddRange(Items.Where(i => where == null || Matches(i, where.Elements().First())));
+            result.AddRange(Items.Where(i => where == null || Matches(i, where.Elements().First())).Take(query.RowLimit == 0 ? int.MaxValue : (int)query.RowLimit));
             return result;
         }
 
@@ -203,83 +203,5 @@ namespace Microsoft.SharePoint
         /// <summary>The CAML Where (and more) inside a query.</summary>
         public string Query { get; set; }
         public string ViewAttributes { get; set; }
-    }
-
-    public partial class SPFieldCollection : List<SPField>
-    {
-        internal SPFieldCollection() { }
-
-        public SPField this[string name]
-        {
-            get
-            {
-                SPField field = Named(name);
-                if (field == null)
-                    throw new ArgumentException("Field does not exist: " + name);
-                return field;
-            }
-        }
-
-        internal SPField Named(string name)
-        {
-            return Find(f => f.Title == name || f.InternalName == name);
-        }
-
-        /// <summary>True when a field has the name as its title or internal name.</summary>
-        public bool ContainsField(string name) { return Named(name) != null; }
-
-        public SPField CreateNewField(string typeName, string displayName)
-        {
-            if (typeName == SPFieldType.Choice.ToString())
-                return new SPFieldChoice(this, displayName);
-            if (typeName == SPFieldType.DateTime.ToString())
-                return new SPFieldDateTime(this, displayName);
-            return new SPField(this, typeName, displayName);
-        }
-
-        /// <summary>Adds the field with its title as internal (and static) name; returns that name.</summary>
-        public new string Add(SPField field)
-        {
-            field.InternalName = field.InternalName ?? field.Title;
-            field.StaticName = field.StaticName ?? field.InternalName;
-            base.Add(field);
-            return field.InternalName;
-        }
-    }
-
-    public partial class SPField
-    {
-        public SPField(SPFieldCollection fields, string typeName, string displayName)
-        {
-            TypeAsString = typeName;
-            Title = displayName;
-            ShowInNewForm = true;
-        }
-
-        public string Title { get; set; }
-        public string InternalName { get; internal set; }
-        public string StaticName { get; set; }
-        public string TypeAsString { get; private set; }
-        public bool Required { get; set; }
-        public string DefaultValue { get; set; }
-        public bool ShowInNewForm { get; set; }
-
-        /// <summary>The field's properties are kept as they are set; there is nothing more to save.</summary>
-        public void Update() { }
-    }
-
-    public partial class SPFieldChoice : SPField
-    {
-        public SPFieldChoice(SPFieldCollection fields, string fieldName) : base(fields, SPFieldType.Choice.ToString(), fieldName)
-        {
-            Choices = new StringCollection();
-        }
-
-        public StringCollection Choices { get; private set; }
-    }
-
-    public partial class SPFieldDateTime : SPField
-    {
-        public SPFieldDateTime(SPFieldCollection fields, string fieldName) : base(fields, SPFieldType.DateTime.ToString(), fieldName) { }
     }
 }

@@ -111,9 +111,9 @@ namespace TalleNo.DataSource
         SPWeb GetSPWeb()
         {
             SPWeb web = null;
-            // In FromSPContext mode the current request's web is used, so outside a SharePoint
+            // In UseCurrentContext mode the current request's web is used, so outside a SharePoint
             // request this throws instead of falling back to WebSiteUrl.
-            if (this.dataSourceOwner.InitialisationMode == SPWebInitialisationMode.FromSPContext)
+            if (this.dataSourceOwner.InitialisationMode == InitialisationMode.UseCurrentContext)
             {
                 //Use the sharepoint object model to get the site collection context url if needed 
                 if (SPContext.Current != null && SPContext.Current.Web != null)
@@ -208,14 +208,14 @@ namespace TalleNo.DataSource
                 StringBuilder sort = new StringBuilder();
                 if (dataSourceOwner.SortField1 != string.Empty && dataSourceOwner.SortField1 != null)
                 {
-                    bool ascendingOrder = dataSourceOwner.SortWayField1 == CAMLDataSourceSortWayType.ASC;
+                    bool ascendingOrder = dataSourceOwner.SortWayField1 == SortWay.Increase;
                     sort.Append(dataSourceOwner.SortField1);
                     orderBy.AppendLine("         <FieldRef Name=\"" + dataSourceOwner.SortField1 + "\"  Ascending=\"" + ascendingOrder.ToString() + "\"/>");
 
                     if (dataSourceOwner.SortField2 != string.Empty && dataSourceOwner.SortField2 != null)
                     {
                         sort.Append("," + dataSourceOwner.SortField2);
-                        ascendingOrder = dataSourceOwner.SortWayField2 == CAMLDataSourceSortWayType.ASC;
+                        ascendingOrder = dataSourceOwner.SortWayField2 == SortWay.Increase;
                         orderBy.AppendLine("         <FieldRef Name=\"" + dataSourceOwner.SortField2 + "\"  Ascending=\"" + ascendingOrder.ToString() + "\"/>");
                     }
                     if (!ascendingOrder)

@@ -5,7 +5,6 @@ using System.ComponentModel.Design;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using TalleNo.Util;
 using Microsoft.SharePoint.Utilities;
 using System.Drawing.Design;
 

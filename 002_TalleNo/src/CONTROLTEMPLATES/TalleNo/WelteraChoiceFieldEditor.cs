@@ -1,4 +1,3 @@
-using TalleNo.UtilityFunc;
 using Microsoft.SharePoint.WebControls;
 using System;
 using System.Web.UI.WebControls;
@@ -10,7 +9,6 @@ using Microsoft.SharePoint;
 using Microsoft.SharePoint.Security;
 using System.Web.Security;
 using System.Xml.Serialization;
-using CalsaVio.Core.Utility;
 using System.ComponentModel;
 
 namespace TalleNo.CONTROLTEMPLATES.TalleNo

@@ -1,4 +1,3 @@
-using TalleNo.UtilityFunc;
 using Microsoft.SharePoint.WebControls;
 using System;
 using System.Web.UI.WebControls;
