@@ -15,8 +15,8 @@ namespace Microsoft.SharePoint.WebControls
         protected override void Render(HtmlTextWriter writer) { writer.WriteEncodedText(FormatText ?? ""); }
     }
 
-    /// <summary>A titled section of a form, holding its controls.</summary>
-    public partial class InputFormSection : Control
+    /// <summary>A titled section of a form, holding its controls (a user control, as pages declare it).</summary>
+    public partial class InputFormSection : UserControl
     {
         public string Title { get; set; }
         public string Description { get; set; }
@@ -29,8 +29,8 @@ namespace Microsoft.SharePoint.WebControls
         }
     }
 
-    /// <summary>A labelled control of a form section.</summary>
-    public partial class InputFormControl : Control
+    /// <summary>A labelled control of a form section (a user control, as pages declare it).</summary>
+    public partial class InputFormControl : UserControl
     {
         public string LabelText { get; set; }
 

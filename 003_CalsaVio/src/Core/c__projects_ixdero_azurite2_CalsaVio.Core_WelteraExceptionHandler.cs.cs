@@ -16,6 +16,7 @@ namespace CalsaVio.Core
         public void Init(HttpApplication context)
         {
             context.Error += new EventHandler(context_Error);
+            new UnHandledException();
 
 
         }
