@@ -28,8 +28,8 @@ namespace Tests
             return Html = client.GetStringAsync(path).Result;
         }
 
-        /// <summary>Posts the last page's form as a browser would, with fields set over what it shows.</summary>
-        public string Post(IDictionary<string, string> fields)
+        /// <summary>Posts the last page's form as a browser would, with fields set over what it shows (and more values of a name, as several checked boxes give).</summary>
+        public string Post(IDictionary<string, string> fields, params KeyValuePair<string, string>[] more)
         {
             var form = new Dictionary<string, string>();
             foreach (Match m in Regex.Matches(Html, "<input[^>]*>"))
@@ -51,7 +51,7 @@ namespace Tests
             foreach (var f in fields)
                 form[f.Key] = f.Value;
             string action = WebUtility.HtmlDecode(Attr(Regex.Match(Html, "<form[^>]*>").Value, "action") ?? path);
-            var response = client.PostAsync(new Uri(new Uri(client.BaseAddress, path), action), new FormUrlEncodedContent(form)).Result;
+            var response = client.PostAsync(new Uri(new Uri(client.BaseAddress, path), action), new FormUrlEncodedContent(form.Concat(more))).Result;
             path = response.RequestMessage.RequestUri.PathAndQuery;
             return Html = response.Content.ReadAsStringAsync().Result;
         }

@@ -200,7 +200,8 @@ namespace TalleNo
                                 {
                                     string[] ls = lang[i].Split(iSeparator);
                                     rn = ls[0].Trim();
-                                    f = new Field(SPHttpUtility.HtmlDecode(rn), SPHttpUtility.HtmlDecode(ls[1].Trim()));
+                                    f = new Field(SPHttpUtility.HtmlDecode(rn));
+                                    WelteraCtrl.Columns.Add(new GridViewDataColumn { FieldName = f.Name, Caption = SPHttpUtility.HtmlDecode(ls[1].Trim()) });
                                 }
                                 else
                                 {

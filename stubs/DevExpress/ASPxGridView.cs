@@ -264,9 +264,10 @@ namespace DevExpress.Web.ASPxGridView
             if (Settings.VerticalScrollBarMode == ScrollBarMode.Visible) writer.AddStyleAttribute("overflow-y", "scroll");
         }
 
-        /// <summary>The hidden input tells LoadPostData which row inputs the form had.</summary>
+        /// <summary>The rows (bound first, so their columns are made); the hidden input tells LoadPostData which row inputs the form had.</summary>
         protected override void RenderContents(HtmlTextWriter writer)
         {
+            List<object> rowList = Rows;
             List<GridViewColumn> columns = Columns.Where(c => c.Visible).ToList();
             bool focus = SettingsBehavior.AllowFocusedRow, select = columns.OfType<GridViewCommandColumn>().Any(c => c.ShowSelectCheckbox);
             string focused = ViewState["Focused"] as string;
@@ -276,7 +277,7 @@ namespace DevExpress.Web.ASPxGridView
             foreach (GridViewColumn column in columns)
                 writer.Write((column.Width.IsEmpty ? "<th>" : "<th style=\"width:" + column.Width.ToString(CultureInfo.InvariantCulture) + "\">") + HttpUtility.HtmlEncode(column.Caption) + "</th>");
             writer.Write("</tr>");
-            foreach (object row in Rows)
+            foreach (object row in rowList)
             {
                 string key = KeyOf(row);
                 writer.Write("<tr>");

@@ -53,13 +53,13 @@ namespace Microsoft.SharePoint.WebControls
         [PersistenceMode(PersistenceMode.InnerProperty), TemplateContainer(typeof(TemplateContainer))]
         public ITemplate AlternateTemplate { get; set; }
         /// <summary>
-        /// The ID of the rendering template to use (DefaultTemplateName when not set); the stand-in
-        /// does not look rendering templates up by ID yet: ControlTemplate is Template as set.
+        /// The ID of the rendering template to use (DefaultTemplateName when not set); ControlTemplate
+        /// is Template as set, else that rendering template (RenderingTemplates.cs).
         /// </summary>
         public string TemplateName { get; set; }
         protected virtual string DefaultTemplateName { get { return null; } }
 
-        protected virtual ITemplate ControlTemplate { get { return Template; } }
+        protected virtual ITemplate ControlTemplate { get { return Template ?? SPControlTemplateManager.GetTemplateByName(TemplateName ?? DefaultTemplateName); } }
 
         public TemplateContainer TemplateContainer
         {
@@ -186,8 +186,12 @@ namespace Microsoft.SharePoint.WebControls
                 RenderFieldForInput(output);
         }
 
-        /// <summary>The controls of the template.</summary>
-        protected virtual void RenderFieldForInput(HtmlTextWriter output) { RenderChildren(output); }
+        /// <summary>The controls of the template, then the validation message.</summary>
+        protected virtual void RenderFieldForInput(HtmlTextWriter output)
+        {
+            RenderChildren(output);
+            RenderValidationMessage(output);
+        }
 
         /// <summary>The item's value as HTML.</summary>
         protected virtual void RenderFieldForDisplay(HtmlTextWriter output)

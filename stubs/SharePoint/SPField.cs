@@ -72,12 +72,15 @@ namespace Microsoft.SharePoint
         /// <summary>True when a field has the name as its title or internal name.</summary>
         public bool ContainsField(string name) { return Named(name) != null; }
 
-        /// <summary>A new field of the built-in type named (an SPFieldType name); other names give a plain SPField.</summary>
+        /// <summary>A new field of the built-in type named (an SPFieldType name) or of a registered type (SPFieldTypes.cs); other names give a plain SPField.</summary>
         public SPField CreateNewField(string typeName, string displayName)
         {
             SPFieldType type;
             if (!Enum.TryParse(typeName, out type))
-                return new SPField(this, typeName, displayName);
+            {
+                SPFieldTypeDefinition registered = new SPFieldTypeDefinitionCollection()[typeName];
+                return registered == null ? new SPField(this, typeName, displayName) : registered.CreateField(this, displayName);
+            }
             switch (type)
             {
                 case SPFieldType.Text: return new SPFieldText(this, displayName);
@@ -246,6 +249,18 @@ namespace Microsoft.SharePoint
             return string.IsNullOrEmpty(value) ? null : (object)double.Parse(value, CultureInfo.InvariantCulture);
         }
 
+        /// <summary>The number as GetFieldValueAsHtml(value, culture, ...) writes it, not encoded.</summary>
+        public override string GetFieldValueAsText(object value)
+        {
+            return value is double ? HttpUtility.HtmlDecode(GetFieldValueAsHtml((double)value, CultureInfo.CurrentCulture, ShowAsPercentage, DisplayFormat)) : base.GetFieldValueAsText(value);
+        }
+
+        /// <summary>The number as typed in: a percentage times 100.</summary>
+        public override string GetFieldValueForEdit(object value)
+        {
+            return value is double ? ((double)value * (ShowAsPercentage ? 100 : 1)).ToString(CultureInfo.CurrentCulture) : base.GetFieldValueForEdit(value);
+        }
+
         /// <summary>The number with the format's decimals (all of them when Automatic), times 100 with "%" as percentage, HTML-encoded.</summary>
         public static string GetFieldValueAsHtml(double value, CultureInfo culture, bool showAsPercentage, SPNumberFormatTypes format)
         {
@@ -274,6 +289,12 @@ namespace Microsoft.SharePoint
         public SPCalendarType CalendarType { get; set; }
 
         public override Type FieldValueType { get { return typeof(DateTime); } }
+
+        /// <summary>The date (and time, unless the format is date only) in the current culture's short form.</summary>
+        public override string GetFieldValueAsText(object value)
+        {
+            return value is DateTime ? ((DateTime)value).ToString(DisplayFormat == SPDateTimeFieldFormatType.DateOnly ? "d" : "g", CultureInfo.CurrentCulture) : base.GetFieldValueAsText(value);
+        }
 
         /// <summary>The stored date (ISO 8601 or invariant text); empty gives null.</summary>
         public override object GetFieldValue(string value)

@@ -1,8 +1,9 @@
 // Stand-in for SharePoint Server's lists, items and CAML queries (fields: SPField.cs): a web's
 // lists kept in memory, items holding their values by field internal name (a field's title finds it
-// too; names no field has are kept as given), and GetItems evaluating a CAML Where of Eq, Neq, Lt,
-// Gt, Leq, Geq, BeginsWith, Contains, And, Or on FieldRef Name (LookupId compares a lookup's ID), up
-// to the query's RowLimit.
+// too; names no field has are kept as given; a lookup field set to an item ID keeps "id;#text" of
+// the target item), and GetItems evaluating a CAML Where of Eq, Neq, Lt, Gt, Leq, Geq, BeginsWith,
+// Contains, And, Or on FieldRef Name or ID (LookupId compares a lookup's ID), sorting by its OrderBy,
+// up to the query's RowLimit, with the fields of its ViewFields (see GetDataTable).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -85,16 +86,38 @@ namespace Microsoft.SharePoint
             return item;
         }
 
-        /// <summary>The items that the query's Where matches (all of them without one).</summary>
+        /// <summary>The items that the query's Where matches (all of them without one), in its OrderBy's order (else by ID).</summary>
         public SPListItemCollection GetItems(SPQuery query)
         {
-            XElement where = string.IsNullOrEmpty(query.Query) ? null : XElement.Parse("<Query>" + query.Query + "</Query>").Element("Where");
+            XElement caml = XElement.Parse("<Query>" + query.Query + "</Query>"), where = caml.Element("Where"), orderBy = caml.Element("OrderBy");
+            IEnumerable<SPListItem> items = Items.Where(i => where == null || Matches(i, where.Elements().First())).OrderBy(i => i.ID);
+            foreach (XElement by in orderBy == null ? new XElement[0] : orderBy.Elements("FieldRef").Reverse())
+            {
+                string name = FieldName(by);
+                Comparison<SPListItem> order = (x, y) => Order(Values(x[name], false).FirstOrDefault(), Values(y[name], false).FirstOrDefault());
+                if (string.Equals((string)by.Attribute("Ascending"), "False", StringComparison.OrdinalIgnoreCase))
+                    items = items.OrderByDescending(i => i, Comparer<SPListItem>.Create(order));
+                else
+                    items = items.OrderBy(i => i, Comparer<SPListItem>.Create(order));
+            }
             SPListItemCollection result = new SPListItemCollection(this);
-            result.AddRange(Items.Where(i => where == null || Matches(i, where.Elements().First())).Take(query.RowLimit == 0 ? int.MaxValue : (int)query.RowLimit));
+            result.AddRange(items.Take(query.RowLimit == 0 ? int.MaxValue : (int)query.RowLimit));
+            if (!string.IsNullOrEmpty(query.ViewFields))
+                result.ViewFields = XElement.Parse("<ViewFields>" + query.ViewFields + "</ViewFields>").Elements("FieldRef").Select(f => Fields.Named(FieldName(f))).Where(f => f != null).ToList();
             return result;
         }
 
-        static bool Matches(SPListItem item, XElement e)
+        /// <summary>The name of the field that a FieldRef names by Name, or by ID ("ID" itself when no field has it).</summary>
+        string FieldName(XElement fieldRef)
+        {
+            Guid id;
+            string name = (string)fieldRef.Attribute("Name");
+            if (name == null && Guid.TryParse((string)fieldRef.Attribute("ID"), out id))
+                name = Fields.Where(f => f.Id == id).Select(f => f.InternalName).FirstOrDefault();
+            return name ?? (string)fieldRef.Attribute("ID");
+        }
+
+        bool Matches(SPListItem item, XElement e)
         {
             string op = e.Name.LocalName;
             if (op == "And")
@@ -103,7 +126,16 @@ namespace Microsoft.SharePoint
                 return e.Elements().Any(c => Matches(item, c));
             XElement fieldRef = e.Element("FieldRef"), value = e.Element("Value");
             bool lookupId = string.Equals((string)fieldRef.Attribute("LookupId"), "True", StringComparison.OrdinalIgnoreCase);
-            return Values(item[(string)fieldRef.Attribute("Name")], lookupId).Any(v => Compare(op, v, value.Value, (string)value.Attribute("Type")));
+            return Values(item[FieldName(fieldRef)], lookupId).Any(v => Compare(op, v, value.Value, (string)value.Attribute("Type")));
+        }
+
+        /// <summary>Numbers by value, dates by time, other text ignoring case; no value first.</summary>
+        static int Order(string x, string y)
+        {
+            double a, b;
+            if (double.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out a) && double.TryParse(y, NumberStyles.Float, CultureInfo.InvariantCulture, out b))
+                return a.CompareTo(b);
+            return string.Compare(x, y, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>A value as text; a lookup or user value "id;#text[;#id;#text...]" gives its IDs or texts.</summary>
@@ -155,6 +187,9 @@ namespace Microsoft.SharePoint
 
         internal SPListItemCollection(SPList list) { this.list = list; }
 
+        /// <summary>The fields of the query's ViewFields, or null for all of them.</summary>
+        internal List<SPField> ViewFields { get; set; }
+
         /// <summary>A new item of the list, saved by its Update.</summary>
         public SPListItem Add() { return new SPListItem(list); }
     }
@@ -179,7 +214,18 @@ namespace Microsoft.SharePoint
                 values.TryGetValue(Key(name), out value);
                 return value;
             }
-            set { values[Key(name)] = value; }
+            set { values[Key(name)] = LookupText(ParentList.Fields.Named(name) as SPFieldLookup, value); }
+        }
+
+        /// <summary>A lookup set to an item ID (as SharePoint keeps it) is "id;#text" of the target item's shown field.</summary>
+        static object LookupText(SPFieldLookup field, object value)
+        {
+            if (field == null || !(value is int) || field.LookupList == null)
+                return value;
+            SPWeb web = field.ParentList.ParentWeb;
+            Guid id;
+            SPList target = Guid.TryParse(field.LookupList, out id) ? web.Lists[id] : web.Lists[field.LookupList];
+            return value + ";#" + target.GetItemById((int)value)[field.LookupField ?? "Title"];
         }
 
         string Key(string name)

@@ -12,8 +12,8 @@
 //         <WorkflowTemplate id="guid" name="..."/>
 //         <List title="..." template="GenericList">           template: an SPListTemplateType
 //           <Field name="..." type="Text" Required="TRUE"/>  made by the list's CreateNewField from
-//                                                              its type name (a field type that the
-//                                                              stand-in registers is made so too);
+//                                                              its type name (a type registered in the
+//                                                              hive's TEMPLATE/XML is made so too);
 //                                                              the other attributes set the field's
 //                                                              properties of those names
 //           <Item Title="..." Country="1;#Mongolia"/>          values by field name, as text; items

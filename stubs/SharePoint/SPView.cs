@@ -1,7 +1,7 @@
 // Stand-in for SharePoint Server's list views and the list members that forms and data sources
 // read: a list's views (each a CAML query; a list starts with none), queries made from a view, a
 // list's base type, new form URL (<web>/Lists/<title>/NewForm.aspx), item deletion, and the items
-// of a query as a DataTable (an ID column and a text column per field).
+// of a query as a DataTable (an ID column and a column per field of its ViewFields, or of the list).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -67,21 +67,31 @@ namespace Microsoft.SharePoint
 
     public partial class SPListItemCollection
     {
-        /// <summary>The items as rows: an ID column, and a text column named by each field's internal name.</summary>
+        /// <summary>
+        /// The items as rows: an ID column, and a column named by each field's internal name (the
+        /// query's ViewFields, else all the list's): a number or a date typed so, a lookup its text,
+        /// others their stored text.
+        /// </summary>
         public DataTable GetDataTable()
         {
+            List<SPField> fields = ViewFields ?? list.Fields;
             DataTable table = new DataTable(list.Title);
             table.Columns.Add("ID", typeof(int));
-            foreach (SPField field in list.Fields)
-                table.Columns.Add(field.InternalName, typeof(string));
+            foreach (SPField field in fields)
+                if (!table.Columns.Contains(field.InternalName))
+                    table.Columns.Add(field.InternalName, field.FieldValueType == typeof(double) || field.FieldValueType == typeof(DateTime) ? field.FieldValueType : typeof(string));
             foreach (SPListItem item in this)
             {
                 DataRow row = table.NewRow();
                 row["ID"] = item.ID;
-                foreach (SPField field in list.Fields)
+                foreach (SPField field in fields)
                 {
                     object value = item[field.InternalName];
-                    row[field.InternalName] = value is DateTime ? ((DateTime)value).ToString("s") : value == null ? (object)DBNull.Value : Convert.ToString(value, CultureInfo.InvariantCulture);
+                    if (value is string && table.Columns[field.InternalName].DataType != typeof(string))
+                        value = ((string)value).Length == 0 ? null : field.GetFieldValue((string)value);
+                    else if (field is SPFieldLookup && value != null)
+                        value = field.GetFieldValueAsText(value);
+                    row[field.InternalName] = value is DateTime || value is double || value is string ? value : value == null ? (object)DBNull.Value : Convert.ToString(value, CultureInfo.InvariantCulture);
                 }
                 table.Rows.Add(row);
             }

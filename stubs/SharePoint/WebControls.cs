@@ -16,6 +16,7 @@ namespace Microsoft.SharePoint.WebControls
     }
 
     /// <summary>A titled section of a form, holding its controls (a user control, as pages declare it).</summary>
+    [ParseChildren(false)]
     public partial class InputFormSection : UserControl
     {
         public string Title { get; set; }
@@ -30,6 +31,7 @@ namespace Microsoft.SharePoint.WebControls
     }
 
     /// <summary>A labelled control of a form section (a user control, as pages declare it).</summary>
+    [ParseChildren(false)]
     public partial class InputFormControl : UserControl
     {
         public string LabelText { get; set; }

@@ -127,8 +127,7 @@ namespace TalleNo.DataSource
 
             string clause = this.GetFieldValue();
 
-            // An empty value writes nothing, but WhereParameterCollection may already have
-            // appended an AND or OR joiner.
+            // An empty value writes nothing (WhereParameterCollection then writes no joiner).
             if ((string.IsNullOrEmpty(clause)) == false)
             {
 

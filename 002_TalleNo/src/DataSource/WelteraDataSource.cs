@@ -300,6 +300,14 @@ namespace TalleNo.DataSource
 
         protected virtual void UpdateParameterValues(object sender, EventArgs e)
         {
+            // The parameters' values as a filter; a change since the last request selects again.
+            System.Text.StringBuilder values = new System.Text.StringBuilder();
+            this.WhereParameters.ToDataSourceFilter(values);
+            if ((string)ViewState["WhereValues"] != values.ToString())
+            {
+                ViewState["WhereValues"] = values.ToString();
+                OnParametersChanged();
+            }
         }
     }
 }

@@ -75,6 +75,16 @@ namespace TalleNo.DataSource
             }
         }
         /// <summary>
+        /// The total row count is given, so a paging control knows its pages
+        /// </summary>
+        public override bool CanRetrieveTotalRowCount
+        {
+            get
+            {
+                return true;
+            }
+        }
+        /// <summary>
         /// Tell if update is allowed
         /// </summary>
         public override bool CanUpdate
@@ -288,6 +298,7 @@ namespace TalleNo.DataSource
                 {
                     //for each row from 0 to startRowIndex >> delete
                     this.dataSourceOwner.Table = table;
+                    arguments.TotalRowCount = table.Rows.Count;
                     // Paging is emulated by removing the first StartRowIndex rows; the loop stops
                     // removing once the table is empty, so an index beyond the row count gives an
                     // empty view.
@@ -342,7 +353,7 @@ namespace TalleNo.DataSource
                 queryContent.Append("      <Eq> ");
                 queryContent.Append("        <FieldRef Name=\"ID\" /> ");
                 // The key is XML-escaped so that it cannot change the structure of the CAML query.
-                queryContent.Append("        <Value Type=\"Counter\">" + System.Security.SecurityElement.Escape(Convert.ToString(keys[0])) + "</Value> ");
+                queryContent.Append("        <Value Type=\"Counter\">" + System.Security.SecurityElement.Escape(Convert.ToString(new ArrayList(keys.Values)[0])) + "</Value> ");
                 queryContent.Append("        </Eq> ");
                 queryContent.Append("    </Where> ");
                 string q = queryContent.ToString();
@@ -437,7 +448,7 @@ namespace TalleNo.DataSource
                 queryContent.Append("    <Where> ");
                 queryContent.Append("      <Eq> ");
                 queryContent.Append("        <FieldRef Name=\"ID\" /> ");
-                queryContent.Append("        <Value Type=\"Counter\">" + System.Security.SecurityElement.Escape(Convert.ToString(keys[0])) + "</Value> ");
+                queryContent.Append("        <Value Type=\"Counter\">" + System.Security.SecurityElement.Escape(Convert.ToString(new ArrayList(keys.Values)[0])) + "</Value> ");
                 queryContent.Append("      </Eq> ");
                 queryContent.Append("    </Where> ");
 

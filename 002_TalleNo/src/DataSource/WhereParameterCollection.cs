@@ -47,6 +47,9 @@ namespace TalleNo.DataSource
             bool first = true;
             foreach (var p in this)
             {
+                // A rule with an empty value is skipped with its joiner.
+                if (string.IsNullOrEmpty(p.GetFieldValue()))
+                    continue;
                 // The first rule's Relation is ignored here; later rules are joined with AND, and
                 // any other relation is written as OR.
                 if (!first)

@@ -1,0 +1,7 @@
+<%@ Page Language="C#" %>
+<%@ Register TagPrefix="wss" TagName="ListForm" Src="ListForm.ascx" %>
+<%-- SharePoint's EditForm.aspx of a list, served at /Lists/<title>/EditForm.aspx: the list item form in Edit mode. --%>
+<html>
+<head><title>EditForm</title></head>
+<body><form runat="server"><wss:ListForm runat="server" /></form></body>
+</html>

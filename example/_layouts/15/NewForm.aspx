@@ -1,0 +1,7 @@
+<%@ Page Language="C#" %>
+<%@ Register TagPrefix="wss" TagName="ListForm" Src="ListForm.ascx" %>
+<%-- SharePoint's NewForm.aspx of a list, served at /Lists/<title>/NewForm.aspx: the list item form in New mode. --%>
+<html>
+<head><title>NewForm</title></head>
+<body><form runat="server"><wss:ListForm runat="server" /></form></body>
+</html>
