@@ -70,16 +70,20 @@ namespace Tests
             var gl = new Global();
             Assert.False(gl.IsLicencedByUrl(url, 4, false));
 
-            string id = Config.GetID(url, Config.LicenseType.SiteCollectionLicense);
-            Config.WriteLicense(url, Config.LicenseType.SiteCollectionLicense, baseConfig.license, "ABCDE-FGHIJ-KLMNO-PQRST-UVW");
-            try
+            // A made-up key is refused under each scope, whichever ID or the MAC it is tried against.
+            foreach (Config.LicenseType type in new[] { Config.LicenseType.SiteCollectionLicense, Config.LicenseType.FarmLicense, Config.LicenseType.SiteLicense })
             {
-                Assert.Equal("ABCDE-FGHIJ-KLMNO-PQRST-UVW", new RegEdit().Read(RegPath + "\\" + id, baseConfig.license, true));
-                Assert.False(gl.IsLicencedByUrl(url, 4, false));
-            }
-            finally
-            {
-                new RegEdit().DeleteSubKey(RegPath + "\\" + id, true);
+                string id = Config.GetID(url, type);
+                Config.WriteLicense(url, type, baseConfig.license, "ABCDE-FGHIJ-KLMNO-PQRST-UVW");
+                try
+                {
+                    Assert.Equal("ABCDE-FGHIJ-KLMNO-PQRST-UVW", new RegEdit().Read(RegPath + "\\" + id, baseConfig.license, true));
+                    Assert.False(gl.IsLicencedByUrl(url, 4, false));
+                }
+                finally
+                {
+                    new RegEdit().DeleteSubKey(RegPath + "\\" + id, true);
+                }
             }
         }
 

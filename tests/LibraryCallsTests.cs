@@ -226,8 +226,10 @@ namespace Tests
 
             wf.UpdateWorkflowAssociation("Orders", site.ID);
             Assert.Same(a, Assert.Single(associations));
-            wf.RemoveWorkflowAssociationFromList("Orders", "Approval", site.ID);
-            Assert.Empty(associations);
+            site.RootWeb.WorkflowTemplates.Add(new SPWorkflowTemplate(Guid.NewGuid(), "Escalation"));
+            wf.CreateWorkflowAssociation("Orders", "Escalation", site.ID);
+            wf.RemoveWorkflowAssociationFromList("Orders", "Escalation", site.ID);
+            Assert.Same(a, Assert.Single(associations));
         }
 
         [Fact]

@@ -98,16 +98,17 @@ namespace LibraryCalls
                 SPListItem config = wa.getWorkflowConfiguration(web, "Orders");
                 Console.WriteLine("  configuration of Orders: #{0} {1}, approvers {2}, {3}", config.ID, config["Title"], config["Approvers"], config["NotificationType"]);
 
-                Block("WorkflowAssociation.CreateWorkflowAssociation, Update, Remove on Orders");
+                Block("WorkflowAssociation.CreateWorkflowAssociation (Approval, Escalation), Update, Remove Escalation on Orders");
                 new WorkflowAssociation().CreateWorkflowAssociation("Orders", "Approval", site.ID);
+                new WorkflowAssociation().CreateWorkflowAssociation("Orders", "Escalation", site.ID);
                 SPList orders = web.Lists["Orders"];
                 foreach (SPWorkflowAssociation a in orders.WorkflowAssociations)
                     Console.WriteLine("  created: {0}", Shown(a));
                 Console.WriteLine("  lists now: {0}", string.Join(", ", web.Lists.Select(l => l.Title + (l.Hidden ? " (hidden)" : ""))));
                 new WorkflowAssociation().UpdateWorkflowAssociation("Orders", site.ID);
                 Console.WriteLine("  updated: {0}", Shown(orders.WorkflowAssociations[0]));
-                new WorkflowAssociation().RemoveWorkflowAssociationFromList("Orders", "Approval", site.ID);
-                Console.WriteLine("  removed: {0} association(s) left", orders.WorkflowAssociations.Count);
+                new WorkflowAssociation().RemoveWorkflowAssociationFromList("Orders", "Escalation", site.ID);
+                Console.WriteLine("  removed Escalation, left: {0}", string.Join(", ", orders.WorkflowAssociations.Select(a => a.Name)));
 
                 Block("Queries.GetLookupItemsRecursiveAll(Cities, \"Country\", 2)");
                 foreach (SPListItem i in Queries.GetLookupItemsRecursiveAll(web.Lists["Cities"], "Country", 2))

@@ -58,6 +58,12 @@ namespace Microsoft.SharePoint.Workflow
             return association;
         }
 
+        /// <summary>The association of that name, or null; the stand-in keeps one name per association, whatever the culture.</summary>
+        public SPWorkflowAssociation GetAssociationByName(string name, CultureInfo culture)
+        {
+            return Find(a => a.Name == name);
+        }
+
         /// <summary>Stores the association in place of the one with its ID.</summary>
         public void Update(SPWorkflowAssociation association)
         {

@@ -26,16 +26,18 @@ namespace CalsaVio.Core
 
         /// <summary>
         /// True when the key stored for the site collection, the site or the farm of the URL passes
-        /// IsValidLicence against that scope's ID; with countTrial a running trial counts too.
+        /// IsValidLicence as the activation page accepts it: against the site-collection, farm or
+        /// site ID or this machine's MAC address; with countTrial a running trial counts too.
         /// </summary>
         public bool IsLicencedByUrl(string url, int proID, bool countTrial)
         {
             RegEdit reg = new RegEdit();
-            foreach (Config.LicenseType type in new[] { Config.LicenseType.SiteCollectionLicense, Config.LicenseType.SiteLicense, Config.LicenseType.FarmLicense })
+            Config.LicenseType[] types = { Config.LicenseType.SiteCollectionLicense, Config.LicenseType.FarmLicense, Config.LicenseType.SiteLicense };
+            string[] ids = { Config.GetID(url, types[0]), Config.GetID(url, types[1]), Config.GetID(url, types[2]), GetMACAddress() };
+            for (int i = 0; i < types.Length; i++)
             {
-                string id = Config.GetID(url, type);
-                object key = reg.Read(Config.RegKeyPath + "\\" + id, baseConfig.license, true);
-                if (key != null && IsValidLicence(key.ToString(), id, proID))
+                object key = reg.Read(Config.RegKeyPath + "\\" + ids[i], baseConfig.license, true);
+                if (key != null && Array.Exists(ids, id => IsValidLicence(key.ToString(), id, proID)))
                     return true;
             }
             return countTrial && CheckTrial() > 0;

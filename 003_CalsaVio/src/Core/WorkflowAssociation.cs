@@ -90,9 +90,8 @@ namespace CalsaVio.Core
                 web.AllowUnsafeUpdates = true;
                 SPList rfcList = web.Lists[listName];
 
-                // Always the first association is removed; workflowName is not consulted, and an
-                // empty collection throws.
-                rfcList.WorkflowAssociations.Remove(rfcList.WorkflowAssociations[0]);
+                // The association named workflowName is removed.
+                rfcList.WorkflowAssociations.Remove(rfcList.WorkflowAssociations.GetAssociationByName(workflowName, System.Globalization.CultureInfo.CurrentCulture));
 
                     rfcList.Update();
                     web.AllowUnsafeUpdates = false;
