@@ -134,6 +134,13 @@ namespace Tests
             Assert.Equal("5", site.InputValue("welteraMin"));
             Assert.Equal("7", site.InputValue("welteraMax"));
             Assert.Contains("The value of this field must be between 5.00 and 7.00.", NewItem("_AZUxDoubleEdit", "8"));
+
+            // Blank range boxes store no bounds: they reopen blank and the form takes any number.
+            site.Get("_layouts/15/FldEdit.aspx?List=Editors&Field=" + column);
+            Save("welteraMin", "", "welteraMax", "");
+            Assert.Equal("", site.InputValue("welteraMin"));
+            Assert.Equal("", site.InputValue("welteraMax"));
+            Assert.Contains("<title>DispForm</title>", NewItem("_AZUxDoubleEdit", "3.5"));
         }
 
         [Fact]
@@ -148,6 +155,19 @@ namespace Tests
             Assert.Equal("20", site.InputValue("welteraMin"));
             Assert.Equal("30", site.InputValue("welteraMax"));
             Assert.Contains("The value of this field must be between 20 and 30.", NewItem("_AZUxSpinEdit", "31"));
+
+            // A maximum below the minimum stores no bounds.
+            site.Get("_layouts/15/FldEdit.aspx?List=Editors&Field=" + column);
+            Save("welteraMin", "30", "welteraMax", "5");
+            Assert.Equal("", site.InputValue("welteraMin"));
+            Assert.Equal("", site.InputValue("welteraMax"));
+            Assert.Contains("<title>DispForm</title>", NewItem("_AZUxSpinEdit", "40"));
+
+            // A new item's form opens with the column's default, and saves it.
+            site.Get("Lists/Editors/NewForm.aspx");
+            Assert.Equal("4", site.InputValue("Field_" + column + "_AZUxSpinEdit"));
+            Assert.Contains("<nobr>" + column + "</nobr></h3></td><td class=\"ms-formbody\">4</td>",
+                site.Post(new Dictionary<string, string> { { Site.Attr(Tag("Text_Title"), "name"), "Item" }, { Site.Attr(Tag("_Save"), "name"), "Save" } }));
         }
 
         [Fact]

@@ -93,7 +93,7 @@ namespace DevExpress.Web.ASPxEditors
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
-            if (ID == null) writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
+            EnsureID();
             base.AddAttributesToRender(writer);
         }
 

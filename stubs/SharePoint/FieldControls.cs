@@ -170,12 +170,14 @@ namespace Microsoft.SharePoint.WebControls
             RegisterFieldControl();
         }
 
-        /// <summary>An edit form opens with the item's value in the control.</summary>
+        /// <summary>An edit form opens with the item's value in the control, a new form with the field's default ("[today]" for today).</summary>
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
             if (Page != null && !Page.IsPostBack && ControlMode == SPControlMode.Edit && ItemFieldValue != null)
                 Value = ItemFieldValue;
+            else if (Page != null && !Page.IsPostBack && ControlMode == SPControlMode.New && Field != null && !string.IsNullOrEmpty(Field.DefaultValue))
+                Value = string.Equals(Field.DefaultValue, "[today]", StringComparison.OrdinalIgnoreCase) ? DateTime.Today : Field.GetFieldValue(Field.DefaultValue);
         }
 
         protected override void Render(HtmlTextWriter output)

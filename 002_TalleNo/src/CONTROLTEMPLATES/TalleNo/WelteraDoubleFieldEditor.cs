@@ -75,20 +75,9 @@ namespace TalleNo.CONTROLTEMPLATES.TalleNo
 
                     this.ASPxDecimalPlace.Value = decimalPlaces;
 
-                    // A stored range of 0 and 0 means no range, so both boxes are left blank
-                    // instead of showing zeros.
-                    if (welteraDouble.MinimumValue != 0 || welteraDouble.MaximumValue != 0)
-                    {
-
-
-                        welteraMax.Value = DoubleToDecimal(welteraDouble.MaximumValue);
-                        welteraMin.Value = DoubleToDecimal(welteraDouble.MinimumValue);
-                    }
-                    else
-                    {
-                        welteraMax.Value = null;
-                        welteraMin.Value = null;
-                    }
+                    // A bound that is not set (double.MinValue or double.MaxValue) opens as a blank box.
+                    welteraMax.Value = welteraDouble.MaximumValue != double.MaxValue ? (object)DoubleToDecimal(welteraDouble.MaximumValue) : null;
+                    welteraMin.Value = welteraDouble.MinimumValue != double.MinValue ? (object)DoubleToDecimal(welteraDouble.MinimumValue) : null;
 
 
                     if (!string.IsNullOrEmpty(welteraDouble.DefaultValue))
@@ -118,11 +107,11 @@ namespace TalleNo.CONTROLTEMPLATES.TalleNo
             if (HasValue(welteraMax.Value) && HasValue(welteraMin.Value))
             {
                 // A maximum at or below the minimum, such as max 1.5 and min 2, clears both limits
-                // to 0 (no range) instead of keeping an inverted range.
+                // (no range) instead of keeping an inverted range.
                 if (Convert.ToDouble(welteraMax.Value) <= Convert.ToDouble(welteraMin.Value))
                 {
-                    welteraDouble.MaximumValue = 0;
-                    welteraDouble.MinimumValue = 0;
+                    welteraDouble.MaximumValue = double.MaxValue;
+                    welteraDouble.MinimumValue = double.MinValue;
                     setValue = false;
                 }
             }
@@ -135,9 +124,8 @@ namespace TalleNo.CONTROLTEMPLATES.TalleNo
                 }
                 else
                 {
-                    // A blank limit is stored as 0, which together with a 0 on the other side
-                    // reads back as no range.
-                    welteraDouble.MaximumValue = 0;
+                    // A blank limit is stored as no bound.
+                    welteraDouble.MaximumValue = double.MaxValue;
                 }
 
                 if (HasValue(welteraMin.Value))
@@ -146,7 +134,7 @@ namespace TalleNo.CONTROLTEMPLATES.TalleNo
                 }
                 else
                 {
-                    welteraDouble.MinimumValue = 0;
+                    welteraDouble.MinimumValue = double.MinValue;
                 }
             }
 

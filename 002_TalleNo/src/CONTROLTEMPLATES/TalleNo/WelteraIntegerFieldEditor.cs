@@ -51,19 +51,9 @@ namespace TalleNo.CONTROLTEMPLATES.TalleNo
                 if (welteraInteger != null)
                 {
 
-                    // A stored range of 0 and 0 means no range was set, so both boxes are left
-                    // blank instead of showing zeros.
-                    if (welteraInteger.MinimumValue != 0 || welteraInteger.MaximumValue != 0)
-                    {
-
-                        welteraMax.Value = DoubleToDecimal(welteraInteger.MaximumValue);
-                        welteraMin.Value = DoubleToDecimal(welteraInteger.MinimumValue);
-                    }
-                    else
-                    {
-                        welteraMax.Value = null;
-                        welteraMin.Value = null;
-                    }
+                    // A bound that is not set (double.MinValue or double.MaxValue) opens as a blank box.
+                    welteraMax.Value = welteraInteger.MaximumValue != double.MaxValue ? (object)DoubleToDecimal(welteraInteger.MaximumValue) : null;
+                    welteraMin.Value = welteraInteger.MinimumValue != double.MinValue ? (object)DoubleToDecimal(welteraInteger.MinimumValue) : null;
 
 
                     if (!string.IsNullOrEmpty(welteraInteger.DefaultValue))
@@ -94,11 +84,11 @@ namespace TalleNo.CONTROLTEMPLATES.TalleNo
             if (HasValue(welteraMax.Value) && HasValue(welteraMin.Value))
             {
                 // A maximum at or below the minimum, such as max 5 and min 10, clears both limits
-                // to 0 (no range) instead of keeping an inverted range.
+                // (no range) instead of keeping an inverted range.
                 if (Convert.ToDouble(welteraMax.Value) <= Convert.ToDouble(welteraMin.Value))
                 {
-                    welteraInteger.MaximumValue = 0;
-                    welteraInteger.MinimumValue = 0;
+                    welteraInteger.MaximumValue = double.MaxValue;
+                    welteraInteger.MinimumValue = double.MinValue;
                     setValue = false;
                 }
             }
@@ -111,9 +101,8 @@ namespace TalleNo.CONTROLTEMPLATES.TalleNo
                 }
                 else
                 {
-                    // A blank limit is stored as 0, which together with a 0 on the other side
-                    // reads back as no range.
-                    welteraInteger.MaximumValue = 0;
+                    // A blank limit is stored as no bound.
+                    welteraInteger.MaximumValue = double.MaxValue;
                 }
 
                 if (HasValue(welteraMin.Value))
@@ -122,7 +111,7 @@ namespace TalleNo.CONTROLTEMPLATES.TalleNo
                 }
                 else
                 {
-                    welteraInteger.MinimumValue = 0;
+                    welteraInteger.MinimumValue = double.MinValue;
                 }
             }
 
