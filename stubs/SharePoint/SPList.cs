@@ -1,9 +1,10 @@
 // Stand-in for SharePoint Server's lists, items and CAML queries (fields: SPField.cs): a web's
 // lists kept in memory, items holding their values by field internal name (a field's title finds it
 // too; names no field has are kept as given; a lookup field set to an item ID keeps "id;#text" of
-// the target item), and GetItems evaluating a CAML Where of Eq, Neq, Lt, Gt, Leq, Geq, BeginsWith,
-// Contains, And, Or on FieldRef Name or ID (LookupId compares a lookup's ID), sorting by its OrderBy,
-// up to the query's RowLimit, with the fields of its ViewFields (see GetDataTable).
+// the target item; a text that a number or date column cannot convert is refused), and GetItems
+// evaluating a CAML Where of Eq, Neq, Lt, Gt, Leq, Geq, BeginsWith, Contains, And, Or on FieldRef
+// Name or ID (LookupId compares a lookup's ID), sorting by its OrderBy, up to the query's RowLimit,
+// with the fields of its ViewFields (see GetDataTable).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -203,7 +204,8 @@ namespace Microsoft.SharePoint
         public SPList ParentList { get; private set; }
         public int ID { get; private set; }
 
-        /// <summary>A value by field internal name or title; "ID" is the item's ID.</summary>
+        /// <summary>A value by field internal name or title; "ID" is the item's ID. A text set on a number or date column must convert to
+        /// the column's type: else the set throws (FormatException) and the item keeps its value.</summary>
         public object this[string name]
         {
             get
@@ -214,7 +216,13 @@ namespace Microsoft.SharePoint
                 values.TryGetValue(Key(name), out value);
                 return value;
             }
-            set { values[Key(name)] = LookupText(ParentList.Fields.Named(name) as SPFieldLookup, value); }
+            set
+            {
+                SPField field = ParentList.Fields.Named(name);
+                if (value is string && field != null && (field.FieldValueType == typeof(double) || field.FieldValueType == typeof(DateTime)))
+                    field.GetFieldValue((string)value);
+                values[Key(name)] = LookupText(field as SPFieldLookup, value);
+            }
         }
 
         /// <summary>A lookup set to an item ID (as SharePoint keeps it) is "id;#text" of the target item's shown field.</summary>
