@@ -2,18 +2,24 @@
 <%@ Register TagPrefix="TalleNo" Namespace="TalleNo.DataSource" Assembly="TalleNo" %>
 <%-- A page with a WelteraDataSource over the Products list and a GridView bound to it: where
      parameters of the Value (Price below 1000), QueryString (?category=) and Control (the Title
-     box) kinds, sorted by Title; the grid pages, sorts, edits and deletes. --%>
+     box) kinds, sorted by Title; the grid pages, sorts, edits and deletes; Search starts it on its
+     first page. --%>
 <script runat="server">
   protected void Page_Init(object sender, EventArgs e)
   {
     Products.ListId = Microsoft.SharePoint.SPContext.Current.Web.Lists["Products"].ID.ToString();
+  }
+
+  protected void Search_Click(object sender, EventArgs e)
+  {
+    Grid.PageIndex = 0;
   }
 </script>
 <html>
 <head><title>Products</title></head>
 <body>
 <form runat="server">
-  <p>Title begins with <asp:TextBox ID="TitleStart" runat="server" /> <asp:Button ID="Search" runat="server" Text="Search" /></p>
+  <p>Title begins with <asp:TextBox ID="TitleStart" runat="server" /> <asp:Button ID="Search" runat="server" Text="Search" OnClick="Search_Click" /></p>
   <TalleNo:WelteraDataSource ID="Products" runat="server" SortField1="Title" SortWayField1="Increase">
     <TalleNo:WhereParameter ParameterType="Value" FieldName="Price" OperatorType="LessThan" Value="1000" />
     <TalleNo:WhereParameter ParameterType="QueryString" FieldName="Category" OperatorType="Equal" Value="category" Relation="AND" />
