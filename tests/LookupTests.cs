@@ -116,6 +116,8 @@ namespace Tests
             site.Get("_layouts/15/DataSource.aspx?category=Fruit");
             PostBack("Sort$Price");
             Assert.Equal(new[] { "Apple 2", "Pear 3", "Plum 4" }, Products());
+            PostBack("Page$2");
+            Assert.Equal(new[] { "Kiwi 5" }, Products());
             // Control: the title box.
             site.Post(new Dictionary<string, string> { ["TitleStart"] = "K", ["Search"] = "Search" });
             Assert.Equal(new[] { "Kiwi 5" }, Products());

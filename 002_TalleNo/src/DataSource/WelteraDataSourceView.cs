@@ -296,15 +296,7 @@ namespace TalleNo.DataSource
                 DataTable table = sharepointItems.GetDataTable();
                 if (table != null)
                 {
-                    //for each row from 0 to startRowIndex >> delete
                     this.dataSourceOwner.Table = table;
-                    arguments.TotalRowCount = table.Rows.Count;
-                    // Paging is emulated by removing the first StartRowIndex rows; the loop stops
-                    // removing once the table is empty, so an index beyond the row count gives an
-                    // empty view.
-                    for (int i = 0; i < arguments.StartRowIndex; i++)
-                        if (table.Rows.Count > 0)
-                            table.Rows.RemoveAt(0);
                     DataView dataView = new DataView(table);
                     // A grid's sort expression overrides the configured sort fields.
                     if (arguments.SortExpression != string.Empty) //from sortable gridview
@@ -312,7 +304,15 @@ namespace TalleNo.DataSource
                     else
                         dataView.Sort = sort.ToString(); //from view sort criteria
                     dataView.RowFilter = whereClause.ToString(); //always only available items
-                    return dataView;
+                    arguments.TotalRowCount = dataView.Count;
+                    // Paging is emulated by removing the first StartRowIndex rows of the sorted,
+                    // filtered rows; the loop stops removing once the table is empty, so an index
+                    // beyond the row count gives an empty view.
+                    table = dataView.ToTable();
+                    for (int i = 0; i < arguments.StartRowIndex; i++)
+                        if (table.Rows.Count > 0)
+                            table.Rows.RemoveAt(0);
+                    return new DataView(table);
                 }
                 else
                     return new DataView();//ExecuteSelect() must return a DataView object
