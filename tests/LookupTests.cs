@@ -124,7 +124,7 @@ namespace Tests
         }
 
         [Fact]
-        public void DataSourceUpdatesARowAndDeletesARow()
+        public void DataSourceUpdatesDeletesAndInsertsARow()
         {
             site.Get("_layouts/15/DataSource.aspx?category=Herb");
             PostBack("Edit$1");
@@ -134,6 +134,16 @@ namespace Tests
             Assert.Equal(new[] { "Basil 1", "Mint 7" }, Products());
             PostBack("Delete$0");
             Assert.Equal(new[] { "Mint 7" }, Products());
+            string insert = Regex.Match(site.Html, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\">Insert").Groups[1].Value;
+            site.Post(new Dictionary<string, string> { ["__EVENTTARGET"] = insert, ["__EVENTARGUMENT"] = "",
+                [NewProduct("Title")] = "Sage", [NewProduct("Category")] = "Herb", [NewProduct("Price")] = "3" });
+            Assert.Equal(new[] { "Mint 7", "Sage 3" }, Products());
+        }
+
+        /// <summary>The name of the data source page's insert form input for a field.</summary>
+        string NewProduct(string field)
+        {
+            return Regex.Match(site.Html, "name=\"(NewProduct[^\"]*)\" title=\"" + field + "\"").Groups[1].Value;
         }
     }
 }

@@ -380,13 +380,14 @@ namespace TalleNo.DataSource
         }
 
         /// <summary>
-        /// (not used)
+        /// Add a list item with the values
         /// </summary>
         /// <param name="values"></param>
         /// <returns></returns>
         protected override int ExecuteInsert(IDictionary values)
         {
-            // It returns 1 when insert is allowed, but no item is created.
+            // Adds an item with every entry of values (dictionary keys must be field names) and
+            // returns 1 when insert is allowed.
             if (!dataSourceOwner.AllowInsert)
                 return 0;
 
@@ -402,7 +403,10 @@ namespace TalleNo.DataSource
                 string q = queryContent.ToString();
                 query.Query = q;
                 web.AllowUnsafeUpdates = true;
-
+                SPListItem item = list.Items.Add();
+                foreach (DictionaryEntry pair in values)
+                    item[(string)pair.Key] = pair.Value;
+                item.Update();
                 web.AllowUnsafeUpdates = false;
 
                 return 1;
