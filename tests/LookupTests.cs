@@ -116,13 +116,15 @@ namespace Tests
             site.Get("_layouts/15/DataSource.aspx?category=Fruit");
             PostBack("Sort$Price");
             Assert.Equal(new[] { "Apple 2", "Pear 3", "Plum 4" }, Products());
+            PostBack("Page$2");
+            Assert.Equal(new[] { "Kiwi 5" }, Products());
             // Control: the title box.
             site.Post(new Dictionary<string, string> { ["TitleStart"] = "K", ["Search"] = "Search" });
             Assert.Equal(new[] { "Kiwi 5" }, Products());
         }
 
         [Fact]
-        public void DataSourceUpdatesARowAndDeletesARow()
+        public void DataSourceUpdatesDeletesAndInsertsARow()
         {
             site.Get("_layouts/15/DataSource.aspx?category=Herb");
             PostBack("Edit$1");
@@ -132,6 +134,16 @@ namespace Tests
             Assert.Equal(new[] { "Basil 1", "Mint 7" }, Products());
             PostBack("Delete$0");
             Assert.Equal(new[] { "Mint 7" }, Products());
+            string insert = Regex.Match(site.Html, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\">Insert").Groups[1].Value;
+            site.Post(new Dictionary<string, string> { ["__EVENTTARGET"] = insert, ["__EVENTARGUMENT"] = "",
+                [NewProduct("Title")] = "Sage", [NewProduct("Category")] = "Herb", [NewProduct("Price")] = "3" });
+            Assert.Equal(new[] { "Mint 7", "Sage 3" }, Products());
+        }
+
+        /// <summary>The name of the data source page's insert form input for a field.</summary>
+        string NewProduct(string field)
+        {
+            return Regex.Match(site.Html, "name=\"(NewProduct[^\"]*)\" title=\"" + field + "\"").Groups[1].Value;
         }
     }
 }
