@@ -40,7 +40,9 @@
     }
 </script>
 <html>
-<head><title>Change Column</title></head>
+<head><title>Change Column</title>
+<script type="text/javascript" src="/_layouts/15/jquery.min.js"></script>
+<script type="text/javascript" src="/_layouts/15/FormFunctions.js"></script></head>
 <body>
 <form runat="server">
   <h1><%= HttpUtility.HtmlEncode(list.Title) %>: <%= HttpUtility.HtmlEncode(field == null ? "new " + type + " column" : field.Title) %></h1>
