@@ -56,6 +56,8 @@ namespace DevExpress.Web.ASPxGridLookup
         {
             get
             {
+                // Binding the grid first makes its columns.
+                if (grid.Rows.Count == 0) return "";
                 string[] fields = grid.Columns.OfType<GridViewDataColumn>().Where(c => c.Visible).Select(c => c.FieldName).ToArray();
                 if (SelectionMode == GridLookupSelectionMode.Multiple)
                     return string.Join(MultiTextSeparator ?? ", ", grid.GetSelectedFieldValues(fields).Select(v => RowText(v, fields.Length)));
