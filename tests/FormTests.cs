@@ -121,7 +121,7 @@ namespace Tests
             var site = new Site();
             site.Get(Form + "NewForm.aspx");
             Assert.Contains("hideColumn(\"Notes\"); }); function hideColumn(c)", site.Html);
-            Assert.Contains("if(s.GetChecked()) {showColumn(&quot;Notes&quot;); }", Tag(site, "Field_Notify_AZUxCheckBox"));
+            Assert.Contains("if(s.GetChecked()) {showColumn(\"Notes\"); }", site.Html);
 
             string box = site.InputValue("Field_Notify_AZUxCheckBox");
             Assert.Contains("<title>DispForm</title>", Save(site, Name(site, "Notify", "_AZUxCheckBox"), box));

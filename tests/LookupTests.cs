@@ -73,7 +73,7 @@ namespace Tests
         public void AddNewLinkOpensTheTargetListsNewForm()
         {
             site.Get("Lists/Addresses/NewForm.aspx");
-            string link = Regex.Match(site.Html, "Field_City_ctl00_AZUxHyperLink\".*?url = &#39;([^&?]*)", RegexOptions.Singleline).Groups[1].Value;
+            string link = Regex.Match(site.Html, "Field_City_ctl00_AZUxHyperLink\".*?url = '([^'?]*)", RegexOptions.Singleline).Groups[1].Value;
             Assert.EndsWith("/Lists/Cities/NewForm.aspx", link);
             site.Get(link);
             Assert.Contains("<h1>Cities</h1>", site.Html);

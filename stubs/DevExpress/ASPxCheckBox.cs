@@ -1,6 +1,8 @@
 // Stand-in for DevExpress's ASP.NET editors: the check box and radio button (an input with its
 // label; the text is written as HTML, as the callers encode it themselves), the button and the
 // hyperlink. Checked is kept in view state; radio buttons of one GroupName share one input name.
+// Each writes its client object (ASPxClient.js) after its markup.
+using System;
 using System.Collections.Specialized;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -39,7 +41,18 @@ namespace DevExpress.Web.ASPxEditors
             writer.AddAttribute(HtmlTextWriterAttribute.Value, UniqueID);
             if (Checked) writer.AddAttribute(HtmlTextWriterAttribute.Checked, "checked");
             if (ReadOnly) writer.AddAttribute(HtmlTextWriterAttribute.Disabled, "disabled");
-            ClientSideEvents.AddAttributes(writer);
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            ClientSideEvents.Register(this);
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            base.Render(writer);
+            ClientSideEvents.RenderObject(writer, "CheckBox", ClientID, ClientID);
         }
 
         protected override void RenderTail(HtmlTextWriter writer)
@@ -87,7 +100,18 @@ namespace DevExpress.Web.ASPxEditors
             writer.AddAttribute(HtmlTextWriterAttribute.Type, UseSubmitBehavior ? "submit" : "button");
             writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
             writer.AddAttribute(HtmlTextWriterAttribute.Value, Text ?? "");
-            ClientSideEvents.AddAttributes(writer);
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            ClientSideEvents.Register(this);
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            base.Render(writer);
+            ClientSideEvents.RenderObject(writer, "Button", ClientID, ClientID);
         }
     }
 
@@ -103,7 +127,18 @@ namespace DevExpress.Web.ASPxEditors
         {
             base.AddAttributesToRender(writer);
             if (!string.IsNullOrEmpty(NavigateUrl)) writer.AddAttribute(HtmlTextWriterAttribute.Href, NavigateUrl);
-            ClientSideEvents.AddAttributes(writer);
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            ClientSideEvents.Register(this);
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            base.Render(writer);
+            ClientSideEvents.RenderObject(writer, "HyperLink", ClientID, ClientID);
         }
 
         protected override void RenderContents(HtmlTextWriter writer) { writer.WriteEncodedText(Text ?? ""); }

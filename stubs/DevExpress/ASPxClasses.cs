@@ -1,6 +1,10 @@
 // Stand-in for DevExpress's ASP.NET editors: the shared settings enums and the client-side event
-// handlers, which are written into the rendered HTML as DOM handlers (the element is passed as s).
+// handlers, given to the control's client object, which ASPxClient.js (loaded by the controls) makes.
+using System.Linq;
+using System.Web;
 using System.Web.UI;
+
+[assembly: WebResource("ASPxClient.js", "text/javascript")]
 
 namespace DevExpress.Web.ASPxClasses
 {
@@ -8,28 +12,28 @@ namespace DevExpress.Web.ASPxClasses
 
     public enum ScrollBarMode { Hidden, Visible }
 
-    /// <summary>Client handlers, each a script text of the form "function(s, e) { ... }".</summary>
+    /// <summary>Client handlers, each a script text of the form "function(s, e) { ... }", called with the control's client object as s.</summary>
     public class ClientSideEvents
     {
         public string Click { get; set; }
         public string CheckedChanged { get; set; }
         public string GotFocus { get; set; }
+        /// <summary>Runs once the page has loaded.</summary>
         public string Init { get; set; }
 
-        internal void AddAttributes(HtmlTextWriter writer)
+        /// <summary>Has the control's page load ASPxClient.js; called before the page renders.</summary>
+        internal static void Register(Control control)
         {
-            Add(writer, "onclick", Click);
-            Add(writer, "onchange", CheckedChanged);
-            Add(writer, "onfocus", GotFocus);
+            if (control.Page != null) control.Page.ClientScript.RegisterClientScriptResource(typeof(ClientSideEvents), "ASPxClient.js");
         }
 
-        /// <summary>Init runs once the element is on the page.</summary>
-        internal void RenderInit(HtmlTextWriter writer, string clientId)
+        /// <summary>Writes the script that makes the client object of that kind over the element id, a global named name; settings is a script object or null.</summary>
+        internal void RenderObject(HtmlTextWriter writer, string kind, string name, string id, string settings = "null")
         {
-            if (string.IsNullOrEmpty(Init)) return;
-            writer.Write("<script type=\"text/javascript\">(" + Init + ")(document.getElementById('" + clientId + "'), {});</script>");
+            string[] events = { "Click", "CheckedChanged", "GotFocus", "Init" }, handlers = { Click, CheckedChanged, GotFocus, Init };
+            string set = string.Join(", ", Enumerable.Range(0, events.Length).Where(i => !string.IsNullOrEmpty(handlers[i])).Select(i => events[i] + ": " + handlers[i]));
+            writer.Write("<script type=\"text/javascript\">ASPxClientControl.Create('" + kind + "', " + HttpUtility.JavaScriptStringEncode(name, true) + ", "
+                + HttpUtility.JavaScriptStringEncode(id, true) + ", {" + set + "}, " + settings + ");</script>");
         }
-
-        private static void Add(HtmlTextWriter writer, string name, string handler) { if (!string.IsNullOrEmpty(handler)) writer.AddAttribute(name, "(" + handler + ")(this, event)"); }
     }
 }

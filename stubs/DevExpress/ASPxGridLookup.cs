@@ -1,7 +1,10 @@
 // Stand-in for DevExpress's ASP.NET grid lookup: a read-only text input showing the chosen rows
-// (TextFormatString over the visible data columns; several rows joined by MultiTextSeparator) over
-// its grid, which is rendered open below it. The grid binds to the lookup's DataSourceID.
+// (TextFormatString over the visible data columns; several rows joined by MultiTextSeparator) and a
+// drop-down button, over its grid in a drop-down below them, and its client object (ASPxClient.js).
+// The grid binds to the lookup's DataSourceID.
+using System;
 using System.Linq;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -21,7 +24,7 @@ namespace DevExpress.Web.ASPxGridLookup
         public GridLookupSelectionMode SelectionMode { get; set; }
         public string TextFormatString { get; set; }
         public string MultiTextSeparator { get; set; }
-        /// <summary>Kept only: there is no client-side object.</summary>
+        /// <summary>The client object's name; the client ID when not set.</summary>
         public string ClientInstanceName { get; set; }
 
         public ASPxGridView GridView
@@ -81,19 +84,37 @@ namespace DevExpress.Web.ASPxGridLookup
             base.DataBind();
         }
 
-        protected override HtmlTextWriterTag TagKey { get { return HtmlTextWriterTag.Div; } }
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            ClientSideEvents.Register(this);
+        }
+
+        protected override HtmlTextWriterTag TagKey { get { return HtmlTextWriterTag.Table; } }
+
+        /// <summary>The editor (this table, nested in an outer one: the cascade's script finds the master's by that), the drop-down (hidden) with the grid under it, then the client object.</summary>
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<table><tr><td>");
+            base.Render(writer);
+            writer.Write("</td></tr><tr><td><div id=\"" + ClientID + "_DDD\" style=\"display:none\">");
+            grid.RenderControl(writer);
+            writer.Write("</div></td></tr></table>");
+            string settings = "{keyFieldName: " + HttpUtility.JavaScriptStringEncode(KeyFieldName, true) + ", textFormatString: " + HttpUtility.JavaScriptStringEncode(string.IsNullOrEmpty(TextFormatString) ? "{0}" : TextFormatString, true)
+                + ", separator: " + HttpUtility.JavaScriptStringEncode(MultiTextSeparator ?? ", ", true) + ", multiple: " + (SelectionMode == GridLookupSelectionMode.Multiple ? "true" : "false") + "}";
+            ClientSideEvents.RenderObject(writer, "GridLookup", string.IsNullOrEmpty(ClientInstanceName) ? ClientID : ClientInstanceName, ClientID, settings);
+        }
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
+            writer.Write("<tr><td>");
             writer.AddAttribute(HtmlTextWriterAttribute.Type, "text");
             writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID + "_I");
             writer.AddAttribute(HtmlTextWriterAttribute.ReadOnly, "readonly");
             writer.AddAttribute(HtmlTextWriterAttribute.Value, Text);
-            ClientSideEvents.AddAttributes(writer);
             writer.RenderBeginTag(HtmlTextWriterTag.Input);
             writer.RenderEndTag();
-            grid.RenderControl(writer);
-            ClientSideEvents.RenderInit(writer, ClientID);
+            writer.Write("</td><td><input type=\"button\" id=\"" + ClientID + "_B-1\" value=\"&#9660;\" /></td></tr>");
         }
     }
 }
