@@ -6,7 +6,8 @@
 <%-- SharePoint's list item form, held by NewForm.aspx, EditForm.aspx and DispForm.aspx (served at
      /Lists/<title>/, see example/start): a row for each field of the request's list with the field's
      FieldRenderingControl in the form's mode (a field with none gets a plain text box). Save runs each
-     control's Validate and, when all are valid, writes each value into the item, updates it and shows it. --%>
+     control's Validate and, when all are valid, writes each value into the item, updates it and shows it
+     (in a dialog, IsDlg=1, it closes the dialog with OK). --%>
 <script runat="server">
     readonly List<BaseFieldControl> controls = new List<BaseFieldControl>();
     readonly Dictionary<string, TextBox> boxes = new Dictionary<string, TextBox>();
@@ -62,6 +63,12 @@
         foreach (KeyValuePair<string, TextBox> box in boxes)
             item[box.Key] = box.Value.Text;
         item.Update();
+        // A form in a dialog (IsDlg=1) closes it with OK.
+        if (Request.QueryString["IsDlg"] == "1")
+        {
+            Page.ClientScript.RegisterStartupScript(GetType(), "commit", "window.frameElement.commitPopup();", true);
+            return;
+        }
         SPList list = item.ParentList;
         Response.Redirect(list.ParentWeb.ServerRelativeUrl.TrimEnd('/') + "/Lists/" + list.Title + "/DispForm.aspx?ID=" + item.ID);
     }
