@@ -32,12 +32,12 @@ namespace CalsaVio.Core
         public bool IsLicencedByUrl(string url, int proID, bool countTrial)
         {
             RegEdit reg = new RegEdit();
-            Config.LicenseType[] types = { Config.LicenseType.SiteCollectionLicense, Config.LicenseType.FarmLicense, Config.LicenseType.SiteLicense };
-            string[] ids = { Config.GetID(url, types[0]), Config.GetID(url, types[1]), Config.GetID(url, types[2]), GetMACAddress() };
-            for (int i = 0; i < types.Length; i++)
+            string[] ids = { Config.GetID(url, Config.LicenseType.SiteCollectionLicense), Config.GetID(url, Config.LicenseType.FarmLicense), Config.GetID(url, Config.LicenseType.SiteLicense) };
+            foreach (string scopeId in ids)
             {
-                object key = reg.Read(Config.RegKeyPath + "\\" + ids[i], baseConfig.license, true);
-                if (key != null && Array.Exists(ids, id => IsValidLicence(key.ToString(), id, proID)))
+                // The MAC address is read only when a key is stored.
+                object key = reg.Read(Config.RegKeyPath + "\\" + scopeId, baseConfig.license, true);
+                if (key != null && (Array.Exists(ids, id => IsValidLicence(key.ToString(), id, proID)) || IsValidLicence(key.ToString(), GetMACAddress(), proID)))
                     return true;
             }
             return countTrial && CheckTrial() > 0;
