@@ -72,6 +72,28 @@ namespace Tests
                     ((SPField)read).SetCustomProperty(names[i], values[i]);
             }
             Assert.Equal(values, new[] { read.NullText, read.Mask, read.ErrorText, read.Regex });
+
+            var integer = new WelteraIntegerField(fields, "WelteraIntegerField", "Quantity");
+            ((SPField)integer).SetCustomProperty("CustomVersionWelteraIntegerField", version);
+            integer.MaxLength = 4;
+            Assert.Equal(compatibility ? "4" : null, Attribute(integer, "MaxLength"));
+        }
+
+        [Fact]
+        public void SettingsNeverSetReadAsEmptyOutsideCompatibilityMode()
+        {
+            SPFieldCollection fields = NewFields();
+            // The Boolean field keeps its settings version under the choice field's name.
+            Func<SPField, SPField> current = f => { foreach (string t in new[] { f.GetType().Name, "WelteraChoiceField" }) f.SetCustomProperty("CustomVersion" + t, "1.0.0.1"); return f; };
+            var text = (WelteraTextField)current(TextField(fields, "1.0.0.1"));
+            var choice = (WelteraChoiceField)current(new WelteraChoiceField(fields, "WelteraChoiceField", "Colour"));
+            Assert.All(new Func<string>[] { () => text.NullText, () => text.Mask, () => text.ErrorText, () => text.Regex, () => choice.ToolTip, () => choice.ImportChoices,
+                () => ((WelteraNoteField)current(new WelteraNoteField(fields, "WelteraNoteField", "Notes"))).NullText,
+                () => ((WelteraBooleanField)current(new WelteraBooleanField(fields, "WelteraBooleanField", "Notify"))).FieldHide,
+                () => ((WelteraDateTimeField)current(new WelteraDateTimeField(fields, "WelteraDateTimeField", "Due"))).NullText,
+                () => ((WelteraDoubleField)current(new WelteraDoubleField(fields, "WelteraDoubleField", "Price"))).NullText,
+                () => ((WelteraIntegerField)current(new WelteraIntegerField(fields, "WelteraIntegerField", "Quantity"))).NullText,
+                () => ((WelteraMultiChoiceField)current(new WelteraMultiChoiceField(fields, "WelteraMultiChoiceField", "Tags"))).ToolTip }, read => Assert.Equal("", read()));
         }
 
         [Fact]
@@ -85,6 +107,9 @@ namespace Tests
             field.Mappings = Mappings;
             Assert.Equal("Green", field.GetFieldValue("2"));
             Assert.Equal("Blue", field.GetFieldValue("Blue"));
+
+            field.allChoices = new[] { "Small", "Large" };
+            Assert.Equal(new[] { "Small", "Large" }, field.Choices.Cast<string>());
         }
 
         [Fact]

@@ -92,8 +92,8 @@ namespace TalleNo
                 // An empty cached value is not trusted and is read from storage again.
                 if (!string.IsNullOrEmpty(_FieldHide)) return (_FieldHide);
                 object value = GetCustomProperty(propertyNames[0]);
-                // Throws if GetCustomProperty returns null.
-                _FieldHide = value.ToString();
+                // A missing custom property (null) reads as an empty string.
+                _FieldHide = Convert.ToString(value);
                 return _FieldHide;
             }
             set

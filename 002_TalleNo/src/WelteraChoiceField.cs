@@ -264,7 +264,8 @@ namespace TalleNo
             {
 
                 this.NodeChoices.RemoveAll();
-                StringCollection choices = new StringCollection();
+                StringCollection choices = this.Choices;
+                choices.Clear();
                 if (value != null)
                 {
                     choices.AddRange(value);
@@ -283,10 +284,10 @@ namespace TalleNo
                     return _ToolTip;
                 }
 
-                // When the stored property is missing, choices is null and ToString throws.
+                // When the stored property is missing, choices is null and reads as an empty string.
                 object choices = this.GetCustomProperty(this.propertyNames[0]);
 
-                _ToolTip = choices.ToString();
+                _ToolTip = Convert.ToString(choices);
                 return _ToolTip;
             }
             set
@@ -315,7 +316,7 @@ namespace TalleNo
 
                 object choices = this.GetCustomProperty(this.propertyNames[1]);
 
-                _ImportChoices = choices.ToString();
+                _ImportChoices = Convert.ToString(choices);
                 return _ImportChoices;
             }
             set

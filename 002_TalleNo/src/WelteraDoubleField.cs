@@ -118,9 +118,9 @@ namespace TalleNo
                 else
                 {
                     Object objValue = this.GetCustomProperty(this.propertyNames[0]);
-                    // A null result from GetCustomProperty outside compatibility mode would throw
-                    // here.
-                    this._NullText = objValue.ToString();
+                    // A null result from GetCustomProperty outside compatibility mode reads as an
+                    // empty string.
+                    this._NullText = Convert.ToString(objValue);
                     return this._NullText;
                 }
             }

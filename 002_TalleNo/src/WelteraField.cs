@@ -137,8 +137,8 @@ namespace TalleNo
                 // from storage again on every access.
                 if (!string.IsNullOrEmpty(_NullText)) return (_NullText);
                 object value = GetCustomProperty(propertyNames[0]);
-                // Throws if GetCustomProperty returns null.
-                _NullText = value.ToString();
+                // A missing custom property (null) reads as an empty string.
+                _NullText = Convert.ToString(value);
                 return _NullText;
             }
             set

@@ -55,9 +55,9 @@ namespace TalleNo
         {
             if (this.welteraProperty.IsInCompatibilityMode)
             {
-                // A MaxLength int is not a string, so in compatibility mode null is written to the
-                // attribute while the custom property gets the number.
-                this.SetFieldAttribute(name, value as string);
+                // A MaxLength int is written to the attribute as its text, so reads in
+                // compatibility mode find it.
+                this.SetFieldAttribute(name, value == null ? null : value.ToString());
             }
 
             base.SetCustomProperty(name, value);
@@ -117,9 +117,9 @@ namespace TalleNo
                 else
                 {
                     Object objValue = this.GetCustomProperty(this.propertyNames[0]);
-                    // A null result from GetCustomProperty outside compatibility mode would throw
-                    // here.
-                    this._NullText = objValue.ToString();
+                    // A null result from GetCustomProperty outside compatibility mode reads as an
+                    // empty string.
+                    this._NullText = Convert.ToString(objValue);
                     return this._NullText;
                 }
             }

@@ -105,9 +105,9 @@ namespace TalleNo
                 else
                 {
                     Object objValue = this.GetCustomProperty(this.propertyNames[0]);
-                    // A null result from GetCustomProperty outside compatibility mode would throw
-                    // here.
-                    this._ToolTip = objValue.ToString();
+                    // A null result from GetCustomProperty outside compatibility mode reads as an
+                    // empty string.
+                    this._ToolTip = Convert.ToString(objValue);
                     return this._ToolTip;
                 }
             }

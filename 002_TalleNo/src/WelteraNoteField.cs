@@ -148,9 +148,9 @@ namespace TalleNo
                 if (!string.IsNullOrEmpty(_NullText))
                     return _NullText;
                 object oText = this.GetCustomProperty(propertyNames[0]);
-                // Throws if the custom property is missing and GetCustomProperty returns null;
-                // compatibility mode always yields a string.
-                _NullText = oText.ToString();
+                // A missing custom property (null) reads as an empty string, as compatibility mode
+                // does.
+                _NullText = Convert.ToString(oText);
                 return _NullText;
             }
             set

@@ -121,9 +121,8 @@ namespace TalleNo
 
                 var result = GetCustomProperty(propertyNames[0]);
 
-                // ToString throws if the custom property is missing and GetCustomProperty returned
-                // null.
-                _NullText = result.ToString();
+                // A missing custom property (null) reads as an empty string.
+                _NullText = Convert.ToString(result);
 
                 return _NullText;
             }
@@ -150,7 +149,7 @@ namespace TalleNo
 
                 var result = GetCustomProperty(propertyNames[1]);
 
-                _Mask = result.ToString();
+                _Mask = Convert.ToString(result);
 
                 return _Mask;
             }
@@ -177,7 +176,7 @@ namespace TalleNo
 
                 var result = GetCustomProperty(propertyNames[2]);
 
-                _ErrorText = result.ToString();
+                _ErrorText = Convert.ToString(result);
 
                 return _ErrorText;
             }
@@ -204,7 +203,7 @@ namespace TalleNo
 
                 var result = GetCustomProperty(propertyNames[3]);
 
-                _Regex = result.ToString();
+                _Regex = Convert.ToString(result);
 
                 return _Regex;
             }
