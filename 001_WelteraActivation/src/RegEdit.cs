@@ -28,7 +28,7 @@ namespace Weltera.Activation
                 path = KeyPath.Substring(0, KeyPath.LastIndexOf('\\'));
                 FileName = KeyPath.Substring(KeyPath.LastIndexOf('\\') + 1);
                 this.GlobalReg = reg.OpenSubKey(path, true);
-                this.GlobalReg.CreateSubKey(FileName);
+                this.GlobalReg.CreateSubKey(FileName).Close();
                 this.GlobalReg.Close();
             }
             catch (NullReferenceException e1)
@@ -38,7 +38,7 @@ namespace Weltera.Activation
                     this.CreateSubKey(path, LocalMachine);
                 }
                 this.GlobalReg = reg.OpenSubKey(path, true);
-                this.GlobalReg.CreateSubKey(FileName);
+                this.GlobalReg.CreateSubKey(FileName).Close();
                 this.GlobalReg.Close();
                 string welcome = e1.Message.Trim();
             }
@@ -139,7 +139,7 @@ namespace Weltera.Activation
             }
             try
             {
-                this.GlobalReg = reg.OpenSubKey(KeyPath, true);
+                this.GlobalReg = reg.OpenSubKey(KeyPath);
                 if (this.GlobalReg != null)
                 {
                     val = this.GlobalReg.GetValueNames();
@@ -188,7 +188,7 @@ namespace Weltera.Activation
             }
             try
             {
-                this.GlobalReg = reg.OpenSubKey(KeyPath, true);
+                this.GlobalReg = reg.OpenSubKey(KeyPath);
                 if (this.GlobalReg != null)
                 {
                     val = this.GlobalReg.GetValue(EntryName);
@@ -223,7 +223,7 @@ namespace Weltera.Activation
             }
             try
             {
-                this.GlobalReg = reg.OpenSubKey(KeyPath, true);
+                this.GlobalReg = reg.OpenSubKey(KeyPath);
                 if (this.GlobalReg != null)
                 {
                     val = this.GlobalReg.GetValueKind(EntryName);
@@ -240,6 +240,10 @@ namespace Weltera.Activation
             }
             catch
             {
+                if (this.GlobalReg != null)
+                {
+                    this.GlobalReg.Close();
+                }
             }
             return val;
         }
@@ -260,7 +264,7 @@ namespace Weltera.Activation
                 KeyPath = KeyPath.Substring(0, KeyPath.Length - 1);
             }
             Microsoft.Win32.RegistryKey reg;
-            string path = KeyPath.Substring(0, KeyPath.LastIndexOf('\\'));
+            string path = KeyPath.Substring(0, Math.Max(KeyPath.LastIndexOf('\\'), 0));
             string FileName = KeyPath.Substring(KeyPath.LastIndexOf('\\') + 1);
             if (LocalMachine)
             {
@@ -281,7 +285,7 @@ namespace Weltera.Activation
                 else
                 {
                     this.GlobalReg = reg.OpenSubKey(path, true);
-                    this.GlobalReg.CreateSubKey(FileName).SetValue(EntryName, data);
+                    using (Microsoft.Win32.RegistryKey sub = this.GlobalReg.CreateSubKey(FileName)) sub.SetValue(EntryName, data);
                     this.GlobalReg.Close();
                 }
             }
@@ -292,7 +296,7 @@ namespace Weltera.Activation
                     this.CreateSubKey(path, LocalMachine);
                 }
                 this.GlobalReg = reg.OpenSubKey(path, true);
-                this.GlobalReg.CreateSubKey(FileName).SetValue(EntryName, data);
+                using (Microsoft.Win32.RegistryKey sub = this.GlobalReg.CreateSubKey(FileName)) sub.SetValue(EntryName, data);
                 this.GlobalReg.Close();
                 ex.Message.Trim();
             }
@@ -300,8 +304,9 @@ namespace Weltera.Activation
             {
                 ErrorReport(er1.Message.ToString());
             }
-            catch
+            catch (Exception er2)
             {
+                ErrorReport(er2.Message.ToString());
             }
         }
     }
