@@ -140,6 +140,7 @@ namespace Tests
             new WorkflowActivities().setAlertToListItem(item, user, "Order changed");
             SPAlert alert = Assert.Single(user.Alerts);
             Assert.Same(item, alert.Item);
+            Assert.Equal(SPAlertType.Item, alert.AlertType);
             Assert.Equal("Order changed", alert.Title);
             Assert.Equal(SPAlertDeliveryChannels.Sms, alert.DeliveryChannels);
             Assert.Equal(SPEventType.All, alert.EventType);
@@ -186,6 +187,7 @@ namespace Tests
             var due = (SPFieldDateTime)fields["Due Date"];
             Assert.Equal(WorkflowConfig.fieldDueDate, due.StaticName);
             Assert.True(due.Required);
+            Assert.Equal("=[Today]+1", due.DefaultFormula);
         }
 
         [Fact]

@@ -91,7 +91,7 @@ namespace LibraryCalls
                 wa.addFieldToList(site.ID, "Orders");
                 foreach (SPField f in web.Lists["Orders"].Fields)
                     Console.WriteLine("  {0} ({1}, static {2}){3}{4}{5}", f.Title, f.TypeAsString, f.StaticName, f.Required ? " required" : "",
-                        f is SPFieldChoice ? " choices " + string.Join("/", ((SPFieldChoice)f).Choices.Cast<string>()) : "", f.DefaultValue != null ? ", default " + f.DefaultValue : "");
+                        f is SPFieldChoice ? " choices " + string.Join("/", ((SPFieldChoice)f).Choices.Cast<string>()) : "", (f.DefaultValue ?? f.DefaultFormula) != null ? ", default " + (f.DefaultValue ?? f.DefaultFormula) : "");
 
                 Block("WorkflowActivities.getUserInfo and getWorkflowConfiguration");
                 Console.WriteLine("  EMail of {0}: {1}", bat.LoginName, wa.getUserInfo(web, new SPFieldUserValue(web, bat.ID, "Bat Erdene"), "EMail"));

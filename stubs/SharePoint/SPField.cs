@@ -125,6 +125,7 @@ namespace Microsoft.SharePoint
         public string TypeAsString { get; private set; }
         public bool Required { get; set; }
         public string DefaultValue { get; set; }
+        public string DefaultFormula { get; set; }
         public bool ShowInNewForm { get; set; }
         public bool Hidden { get; set; }
         public bool ReadOnlyField { get; set; }

@@ -66,7 +66,7 @@ namespace CalsaVio.Core
         /// <param name="web">SPWeb</param>
         /// <param name="title">notification title</param>
         /// <param name="data">notification body</param>
-        /// <param name="user">target user login name or loginname+groupname</param>
+        /// <param name="user">target users in lookup format, "id;#name", several joined by ";#"</param>
         /// <param name="link">base url</param>
         /// <param name="category">notification category</param>
         /// <param name="expired">expired date</param>
@@ -92,7 +92,7 @@ namespace CalsaVio.Core
             SPAlert newAlert = user.Alerts.Add();
 
             newAlert.AlertFrequency = SPAlertFrequency.Immediate;
-            newAlert.AlertType = SPAlertType.List;
+            newAlert.AlertType = SPAlertType.Item;
             newAlert.Item = item;
             newAlert.Title = title;
             // Delivery is by text message only, so the user needs a mobile number and the web
@@ -265,7 +265,7 @@ namespace CalsaVio.Core
                         dtDueDate.Required = true;
 
                         // set the default to tomorrow
-                        dtDueDate.DefaultValue = System.DateTime.Now.AddDays(1).ToString();
+                        dtDueDate.DefaultFormula = "=[Today]+1";
                         dtDueDate.Update();
                     }
 
