@@ -67,18 +67,21 @@ namespace CalsaVio.Core
                 web.AllowUnsafeUpdates = true;
                 SPWorkflowTemplate template = web.WorkflowTemplates.GetTemplateByName(workflowTemplateName, System.Globalization.CultureInfo.CurrentCulture);
 
-                // The association is named after the template, so a repeat call adds a second
-                // association of the same name.
+                // The association is named after the template; a repeat call adds no second one.
                 SPWorkflowAssociation wfAssociation = SPWorkflowAssociation.CreateListAssociation(template, template.Name, taskList, historyList);
                 wfAssociation.AllowManual = true;
                 // Starts on item creation only, not on edits; users can also start it by hand.
                 wfAssociation.AutoStartCreate = true;
                 wfAssociation.AutoStartChange = false;
-                assetRequestList.WorkflowAssociations.Add(wfAssociation);
+                if (assetRequestList.WorkflowAssociations.GetAssociationByName(template.Name, System.Globalization.CultureInfo.CurrentCulture) == null)
+                {
+                    assetRequestList.WorkflowAssociations.Add(wfAssociation);
+                }
                 wfAssociation.Enabled = true;
 
                 assetRequestList.Update();
                 web.AllowUnsafeUpdates = false;
+                web.Dispose();
             }
         }
 
