@@ -55,8 +55,7 @@ namespace TalleNo.DataSource
         // Constructor - create the view named Default
         public WelteraDataSource()
         {
-            // This instance is replaced by the View getter, which builds a new view named
-            // "DefaultView" on each access.
+            // The View getter returns this instance from then on.
             _view = new WelteraDataSourceView(this, "Default");
 
             // The collection and every parameter in it point back to this control so they can
@@ -126,12 +125,15 @@ namespace TalleNo.DataSource
         {
             get
             {
-                // A new view is made on each access and replaces the cached one; it tracks view
-                // state when this control already does.
-                _view = new WelteraDataSourceView(this, _views[0]);
+                // A view is made only when none is cached; it tracks view state when this
+                // control already does.
+                if (_view == null)
+                {
+                    _view = new WelteraDataSourceView(this, _views[0]);
 
-                if (this.IsTrackingViewState)
-                    ((IStateManager)_view).TrackViewState();
+                    if (this.IsTrackingViewState)
+                        ((IStateManager)_view).TrackViewState();
+                }
                 return _view;
                
             }
@@ -226,10 +228,8 @@ namespace TalleNo.DataSource
         /// </summary>
         public void OnParametersChanged()
         {
-            // Throws NullReferenceException with no subscribers; the empty catch swallows it,
-            // along with any error from a handler.
-            try { ParametersChanged(this, EventArgs.Empty); }
-            catch { }
+            if (ParametersChanged != null)
+                ParametersChanged(this, EventArgs.Empty);
         }
 
         protected override DataSourceView GetView(string viewName)
@@ -267,8 +267,7 @@ namespace TalleNo.DataSource
 
             statePair.First = base.SaveViewState();
 
-            // The view state is saved only once a view exists; the saved view is still a new one
-            // from the View getter.
+            // The view state is saved only once a view exists.
             if (this._view != null)
                 statePair.Second = ((IStateManager)View).SaveViewState();
 
