@@ -213,8 +213,8 @@ namespace TalleNo.DataSource
                 // OrderBy Definition
                 StringBuilder orderBy = new StringBuilder();
                 orderBy.AppendLine("         <OrderBy>");
-                // sort mirrors the OrderBy as a DataView sort expression, e.g. "Title,Created
-                // DESC"; DESC follows the direction of the last field appended.
+                // sort mirrors the OrderBy as a DataView sort expression, e.g. "Title DESC,Created";
+                // each field carries its own direction.
                 StringBuilder sort = new StringBuilder();
                 if (dataSourceOwner.SortField1 != string.Empty && dataSourceOwner.SortField1 != null)
                 {
@@ -224,6 +224,8 @@ namespace TalleNo.DataSource
 
                     if (dataSourceOwner.SortField2 != string.Empty && dataSourceOwner.SortField2 != null)
                     {
+                        if (!ascendingOrder)
+                            sort.Append(" DESC");
                         sort.Append("," + dataSourceOwner.SortField2);
                         ascendingOrder = dataSourceOwner.SortWayField2 == SortWay.Increase;
                         orderBy.AppendLine("         <FieldRef Name=\"" + dataSourceOwner.SortField2 + "\"  Ascending=\"" + ascendingOrder.ToString() + "\"/>");
