@@ -96,6 +96,19 @@ namespace Tests
             Assert.Equal(new[] { "2", "Purple", "1" }, mapped.Cast<string>());
         }
 
+        [Fact]
+        public void DataSourcePageHoldsMaximumRowsAtMost()
+        {
+            SPFieldCollection fields = NewFields();
+            SPList list = fields.Web.Lists["Items"];
+            for (int i = 0; i < 4; i++)
+                list.Items.Add().Update();
+            var source = new WelteraDataSource { InitialisationMode = InitialisationMode.UseExplicitServerUrl, WebSiteUrl = fields.Web.Url, ListId = list.ID.ToString() };
+            System.Collections.IEnumerable rows = null;
+            ((System.Web.UI.IDataSource)source).GetView("").Select(new System.Web.UI.DataSourceSelectArguments(1, 2), data => rows = data);
+            Assert.Equal(new[] { 2, 3 }, rows.Cast<DataRowView>().Select(r => (int)r["ID"]));
+        }
+
         private static WhereParameter Rule(Relation relation, string field, OperatorType op, string value)
         {
             return new WhereParameter { ParameterType = ParameterType.Value, Relation = relation, FieldName = field, OperatorType = op, Value = value };

@@ -308,12 +308,14 @@ namespace TalleNo.DataSource
                     dataView.RowFilter = whereClause.ToString(); //always only available items
                     arguments.TotalRowCount = dataView.Count;
                     // Paging is emulated by removing the first StartRowIndex rows of the sorted,
-                    // filtered rows; the loop stops removing once the table is empty, so an index
-                    // beyond the row count gives an empty view.
+                    // filtered rows, then those past MaximumRows; the loop stops removing once the
+                    // table is empty, so an index beyond the row count gives an empty view.
                     table = dataView.ToTable();
                     for (int i = 0; i < arguments.StartRowIndex; i++)
                         if (table.Rows.Count > 0)
                             table.Rows.RemoveAt(0);
+                    while (arguments.MaximumRows > 0 && table.Rows.Count > arguments.MaximumRows)
+                        table.Rows.RemoveAt(arguments.MaximumRows);
                     return new DataView(table);
                 }
                 else
