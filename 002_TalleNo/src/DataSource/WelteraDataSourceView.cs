@@ -15,7 +15,7 @@ namespace TalleNo.DataSource
     /// <summary>
     /// Data source view over one SharePoint list, configured entirely through its
     /// WelteraDataSource owner; every operation opens the web, runs a list query by item ID or by
-    /// the owner's filters, then closes the web.
+    /// the owner's filters, then closes the web and its site unless they are the request's.
     /// </summary>
     public class WelteraDataSourceView : DataSourceView, IStateManager
     {
@@ -323,10 +323,13 @@ namespace TalleNo.DataSource
             }
             finally
             {
-                // The web is closed in every case, including after an error, which also covers the
-                // web taken from SPContext.
-                if (web != null)
+                // The web and its site are closed in every case, including after an error, unless
+                // they are SPContext's.
+                if (web != null && this.dataSourceOwner.InitialisationMode != InitialisationMode.UseCurrentContext)
+                {
                     web.Close();
+                    web.Site.Dispose();
+                }
             }
         }
         /// <summary>
@@ -367,18 +370,24 @@ namespace TalleNo.DataSource
                 // even if Delete throws.
                 web.AllowUnsafeUpdates = true;
                 SPListItemCollection sharepointItems = list.GetItems(query);
-                foreach (SPListItem item in sharepointItems) //only one item normally
-                    item.Delete();
+                // Deleted from the last, as each deletion leaves the collection.
+                int count = sharepointItems.Count;
+                for (int i = count - 1; i >= 0; i--) //only one item normally
+                    sharepointItems[i].Delete();
                 web.AllowUnsafeUpdates = false;
 
-                return sharepointItems.Count;
+                return count;
             }
             finally
             {
                 if (web != null)
                 {
                     web.AllowUnsafeUpdates = false;
-                    web.Close();
+                    if (this.dataSourceOwner.InitialisationMode != InitialisationMode.UseCurrentContext)
+                    {
+                        web.Close();
+                        web.Site.Dispose();
+                    }
                 }
             }
         }
@@ -420,7 +429,11 @@ namespace TalleNo.DataSource
                 if (web != null)
                 {
                     web.AllowUnsafeUpdates = false;
-                    web.Close();
+                    if (this.dataSourceOwner.InitialisationMode != InitialisationMode.UseCurrentContext)
+                    {
+                        web.Close();
+                        web.Site.Dispose();
+                    }
                 }
             }
         }
@@ -480,7 +493,11 @@ namespace TalleNo.DataSource
                 if (web != null)
                 {
                     web.AllowUnsafeUpdates = false;
-                    web.Close();
+                    if (this.dataSourceOwner.InitialisationMode != InitialisationMode.UseCurrentContext)
+                    {
+                        web.Close();
+                        web.Site.Dispose();
+                    }
                 }
             }
         }
