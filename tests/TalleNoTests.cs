@@ -97,6 +97,16 @@ namespace Tests
         }
 
         [Fact]
+        public void LookupFieldReadsAMissingSettingAsEmptyAndStoresTheKeyFlagAsItsAttribute()
+        {
+            var field = new LookupPlusField(NewFields(), "LookupPlusField", "Country");
+            field.ShowPKey = true;
+            Assert.Equal("True", Attribute(field, "ShowPKey"));
+            ((SPField)field).SetCustomProperty("CustomVersionLookupPlusField", "1.0.0.1");
+            Assert.Equal("", field.QueryFilterAsString);
+        }
+
+        [Fact]
         public void DataSourcePageHoldsMaximumRowsAtMost()
         {
             SPFieldCollection fields = NewFields();

@@ -96,11 +96,11 @@ namespace TalleNo
         /// </remarks>
         public void SetCustomProperty(string name, object value)
         {
-            // The attribute copy only receives string values; bool values such as ShowPKey become
-            // null here but are still stored through the base call.
+            // The attribute copy receives values as text, bool values such as ShowPKey as
+            // "True" or "False"; they are also stored through the base call.
             if (this.welteraProperty.IsInCompatibilityMode)
             {
-                SetFieldAttribute(name, value as string);
+                SetFieldAttribute(name, value != null ? value.ToString() : null);
             }
             base.SetCustomProperty(name, value);
         }
@@ -347,9 +347,9 @@ namespace TalleNo
                 if (!string.IsNullOrEmpty(_QueryFilterAsString))
                     return _QueryFilterAsString;
                 object oText = this.GetCustomProperty(propertyNames[2]);
-                // Throws when the property is missing and GetCustomProperty returns null; the same
-                // holds for the string getters below.
-                _QueryFilterAsString = oText.ToString();
+                // A missing property, for which GetCustomProperty returns null, reads as empty; the
+                // same holds for the string getters below.
+                _QueryFilterAsString = Convert.ToString(oText);
                 return _QueryFilterAsString;
             }
             set
@@ -367,7 +367,7 @@ namespace TalleNo
                 if (!string.IsNullOrEmpty(_ListViewFilter))
                     return _ListViewFilter;
                 object oText = this.GetCustomProperty(propertyNames[3]);
-                _ListViewFilter = oText.ToString();
+                _ListViewFilter = Convert.ToString(oText);
                 return _ListViewFilter;
             }
             set
@@ -444,7 +444,7 @@ namespace TalleNo
                 if (!string.IsNullOrEmpty(_MasterCascadeList))
                     return _MasterCascadeList;
                 object oText = this.GetCustomProperty(propertyNames[5]);
-                _MasterCascadeList = oText.ToString();
+                _MasterCascadeList = Convert.ToString(oText);
                 return _MasterCascadeList;
             }
             set
@@ -464,7 +464,7 @@ namespace TalleNo
                 if (!string.IsNullOrEmpty(_cascadeList))
                     return _cascadeList;
                 object oText = this.GetCustomProperty(propertyNames[6]);
-                _cascadeList = oText.ToString();
+                _cascadeList = Convert.ToString(oText);
                 return _cascadeList;
             }
             set
@@ -485,7 +485,7 @@ namespace TalleNo
                 if (!string.IsNullOrEmpty(_OtherColumns))
                     return _OtherColumns;
                 object oText = this.GetCustomProperty(propertyNames[7]);
-                _OtherColumns = oText.ToString();
+                _OtherColumns = Convert.ToString(oText);
                 return _OtherColumns;
             }
             set
@@ -506,7 +506,7 @@ namespace TalleNo
                 if (!string.IsNullOrEmpty(_AddNewItem))
                     return _AddNewItem;
                 object oText = this.GetCustomProperty(propertyNames[8]);
-                _AddNewItem = oText.ToString();
+                _AddNewItem = Convert.ToString(oText);
                 return _AddNewItem;
             }
             set
@@ -526,7 +526,7 @@ namespace TalleNo
                 if (!string.IsNullOrEmpty(_RowFilter))
                     return _RowFilter;
                 object oText = this.GetCustomProperty(propertyNames[9]);
-                _RowFilter = oText.ToString();
+                _RowFilter = Convert.ToString(oText);
                 return _RowFilter;
             }
             set
@@ -539,7 +539,7 @@ namespace TalleNo
         }
         private void SetFieldVariable(string Field, object value)
         {
-            Type type = typeof(LookupPlusField);
+            Type type = typeof(SPFieldLookup);
             // The named field is private in the lookup base type; if it is not found, nothing is
             // set.
             FieldInfo field = type.GetField(Field, BindingFlags.NonPublic | BindingFlags.Instance);
@@ -576,7 +576,9 @@ namespace TalleNo
                 SPList list = GetListID(this.LookupList);
                 if (list != null)
                 {
-                    field = list.Fields.GetField(this.LookupField);
+                    // GetField throws when no display or internal name matches.
+                    try { field = list.Fields.GetField(this.LookupField); }
+                    catch { }
                     if (field == null)
                         field = list.Fields.TryGetFieldByStaticName(this.LookupField);
                 }
@@ -612,7 +614,7 @@ namespace TalleNo
             SPWeb web = this.ParentList != null ? this.ParentList.ParentWeb : SPControl.GetContextWeb(System.Web.HttpContext.Current);
             if (this.LookupWebId == web.ID)
             {
-                looklist = isGuid ? web.Lists[gid] : web.Lists[listid];
+                looklist = isGuid ? web.Lists[gid] : web.Lists.TryGetList(listid);
             }
             else
             {
@@ -625,7 +627,7 @@ namespace TalleNo
                     {
                         using (SPWeb lookupWeb = site.OpenWeb(this.LookupWebId))
                         {
-                            looklist = isGuid ? lookupWeb.Lists[gid] : lookupWeb.Lists[listid];
+                            looklist = isGuid ? lookupWeb.Lists[gid] : lookupWeb.Lists.TryGetList(listid);
                         }
                     }
                 });
