@@ -102,8 +102,10 @@ namespace TalleNo
                             ds.ListId = ListID;
                             // WebUrl must be read first, on the line above, because reading it
                             // opens m_webForeign; if that web could not be opened, m_webForeign
-                            // stays null here.
-                            ListUrl = Config.GetRootSite(m_webForeign.Url) + m_webForeign.Lists[new Guid(ds.ListId)].DefaultNewFormUrl;
+                            // stays null here and the list is taken from the current web, as
+                            // WebUrl and ListID fall back to it.
+                            SPWeb listWeb = m_webForeign ?? Web;
+                            ListUrl = Config.GetRootSite(listWeb.Url) + listWeb.Lists[new Guid(ds.ListId)].DefaultNewFormUrl;
                         }
 
                         ((ASPxGridView)WelteraCtrl.GridView).CustomCallback += new ASPxGridViewCustomCallbackEventHandler(WelteraCtrl_CustomCallback);
