@@ -35,8 +35,9 @@ namespace TalleNo
             if (WelteraCtrl != null && ds != null && value != null)
             {
                 // The value must be an SPFieldLookupValueCollection; any other non-null type makes
-                // this cast throw. Rows are only added to the selection, never cleared.
+                // this cast throw. The selection is cleared first, so it holds the value's rows alone.
                 SPFieldLookupValueCollection lvc = (SPFieldLookupValueCollection)value;
+                WelteraCtrl.GridView.Selection.UnselectAll();
                 for (int i = 0; i < lvc.Count; i++)
                 {
                     WelteraCtrl.GridView.Selection.SetSelectionByKey(lvc[i].LookupId, true);                

@@ -115,6 +115,8 @@ namespace DevExpress.Web.ASPxGridView
             if (selected) keys.Add(key);
             grid.SelectedKeys = keys;
         }
+
+        public void UnselectAll() { grid.SelectedKeys = new List<string>(); }
     }
 
     public class ASPxGridViewCustomCallbackEventArgs : EventArgs
