@@ -15,7 +15,7 @@ namespace TalleNo.DataSource
     /// <summary>
     /// Data source view over one SharePoint list, configured entirely through its
     /// WelteraDataSource owner; every operation opens the web, runs a list query by item ID or by
-    /// the owner's filters, then closes the web.
+    /// the owner's filters, then closes the web and its site unless they are the request's.
     /// </summary>
     public class WelteraDataSourceView : DataSourceView, IStateManager
     {
@@ -213,8 +213,8 @@ namespace TalleNo.DataSource
                 // OrderBy Definition
                 StringBuilder orderBy = new StringBuilder();
                 orderBy.AppendLine("         <OrderBy>");
-                // sort mirrors the OrderBy as a DataView sort expression, e.g. "Title,Created
-                // DESC"; DESC follows the direction of the last field appended.
+                // sort mirrors the OrderBy as a DataView sort expression, e.g. "Title DESC,Created";
+                // each field carries its own direction.
                 StringBuilder sort = new StringBuilder();
                 if (dataSourceOwner.SortField1 != string.Empty && dataSourceOwner.SortField1 != null)
                 {
@@ -224,6 +224,8 @@ namespace TalleNo.DataSource
 
                     if (dataSourceOwner.SortField2 != string.Empty && dataSourceOwner.SortField2 != null)
                     {
+                        if (!ascendingOrder)
+                            sort.Append(" DESC");
                         sort.Append("," + dataSourceOwner.SortField2);
                         ascendingOrder = dataSourceOwner.SortWayField2 == SortWay.Increase;
                         orderBy.AppendLine("         <FieldRef Name=\"" + dataSourceOwner.SortField2 + "\"  Ascending=\"" + ascendingOrder.ToString() + "\"/>");
@@ -306,12 +308,14 @@ namespace TalleNo.DataSource
                     dataView.RowFilter = whereClause.ToString(); //always only available items
                     arguments.TotalRowCount = dataView.Count;
                     // Paging is emulated by removing the first StartRowIndex rows of the sorted,
-                    // filtered rows; the loop stops removing once the table is empty, so an index
-                    // beyond the row count gives an empty view.
+                    // filtered rows, then those past MaximumRows; the loop stops removing once the
+                    // table is empty, so an index beyond the row count gives an empty view.
                     table = dataView.ToTable();
                     for (int i = 0; i < arguments.StartRowIndex; i++)
                         if (table.Rows.Count > 0)
                             table.Rows.RemoveAt(0);
+                    while (arguments.MaximumRows > 0 && table.Rows.Count > arguments.MaximumRows)
+                        table.Rows.RemoveAt(arguments.MaximumRows);
                     return new DataView(table);
                 }
                 else
@@ -319,10 +323,13 @@ namespace TalleNo.DataSource
             }
             finally
             {
-                // The web is closed in every case, including after an error, which also covers the
-                // web taken from SPContext.
-                if (web != null)
+                // The web and its site are closed in every case, including after an error, unless
+                // they are SPContext's.
+                if (web != null && this.dataSourceOwner.InitialisationMode != InitialisationMode.UseCurrentContext)
+                {
                     web.Close();
+                    web.Site.Dispose();
+                }
             }
         }
         /// <summary>
@@ -363,18 +370,24 @@ namespace TalleNo.DataSource
                 // even if Delete throws.
                 web.AllowUnsafeUpdates = true;
                 SPListItemCollection sharepointItems = list.GetItems(query);
-                foreach (SPListItem item in sharepointItems) //only one item normally
-                    item.Delete();
+                // Deleted from the last, as each deletion leaves the collection.
+                int count = sharepointItems.Count;
+                for (int i = count - 1; i >= 0; i--) //only one item normally
+                    sharepointItems[i].Delete();
                 web.AllowUnsafeUpdates = false;
 
-                return sharepointItems.Count;
+                return count;
             }
             finally
             {
                 if (web != null)
                 {
                     web.AllowUnsafeUpdates = false;
-                    web.Close();
+                    if (this.dataSourceOwner.InitialisationMode != InitialisationMode.UseCurrentContext)
+                    {
+                        web.Close();
+                        web.Site.Dispose();
+                    }
                 }
             }
         }
@@ -416,7 +429,11 @@ namespace TalleNo.DataSource
                 if (web != null)
                 {
                     web.AllowUnsafeUpdates = false;
-                    web.Close();
+                    if (this.dataSourceOwner.InitialisationMode != InitialisationMode.UseCurrentContext)
+                    {
+                        web.Close();
+                        web.Site.Dispose();
+                    }
                 }
             }
         }
@@ -476,7 +493,11 @@ namespace TalleNo.DataSource
                 if (web != null)
                 {
                     web.AllowUnsafeUpdates = false;
-                    web.Close();
+                    if (this.dataSourceOwner.InitialisationMode != InitialisationMode.UseCurrentContext)
+                    {
+                        web.Close();
+                        web.Site.Dispose();
+                    }
                 }
             }
         }
