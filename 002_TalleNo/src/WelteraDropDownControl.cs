@@ -238,8 +238,8 @@ namespace TalleNo
                 selectedIndex--;
             }
 
-            // With nothing selected, selectedIndex is -1 here.
-            if (fld.ChoicesJumpTo[selectedIndex] != null)
+            // With nothing selected, selectedIndex is -1 here and no jump target is set.
+            if (selectedIndex >= 0 && fld.ChoicesJumpTo[selectedIndex] != null)
             {
                 ContextNextFieldName = fld.ChoicesJumpTo[selectedIndex];
             }
