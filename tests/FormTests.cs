@@ -158,6 +158,16 @@ namespace Tests
         }
 
         [Fact]
+        public void RequiredNumberColumnsLeftEmptyAreNotSaved()
+        {
+            var site = new Site();
+            site.Get("Lists/Required/NewForm.aspx");
+            string html = site.Post(new Dictionary<string, string> { { site.InputName("Text_Title"), "Item" }, { Site.Attr(Tag(site, "value=\"Save\""), "name"), "Save" } });
+            Assert.Contains("Amount is required", html);
+            Assert.Contains("Count is required", html);
+        }
+
+        [Fact]
         public void IntegerColumnsKeepMaxLengthAndPercentage()
         {
             var site = new Site();

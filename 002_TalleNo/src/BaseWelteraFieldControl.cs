@@ -742,11 +742,10 @@ namespace TalleNo
         }
 
         /// <summary>
-        /// Resets IsValid to true first, so an earlier failure is cleared. Empty text passes.
+        /// Keeps an earlier failure, such as a required value left empty. Empty text passes.
         /// </summary>
         protected void ValidateNumber(double minValue, double maxValue)
         {
-            base.IsValid = true;
             if (!string.IsNullOrEmpty(this.Text))
             {
                 double value;

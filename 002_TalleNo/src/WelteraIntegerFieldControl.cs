@@ -88,6 +88,11 @@ namespace TalleNo {
                             maxValue *= 100.0;
                         }
                     }
+                    // A required value left empty fails, as it does in the base controls.
+                    if (snf.Required && string.IsNullOrEmpty(Text)) {
+                        IsValid = false;
+                        ErrorMessage = WelteraEdit.ValidationSettings.RequiredField.ErrorText;
+                    }
                     ValidateNumber(minValue, maxValue);
                 }
             }
