@@ -141,6 +141,12 @@ namespace Tests
             Assert.Equal("", site.InputValue("welteraMin"));
             Assert.Equal("", site.InputValue("welteraMax"));
             Assert.Contains("<title>DispForm</title>", NewItem("_AZUxDoubleEdit", "3.5"));
+
+            // A column of automatic format reopens with a blank decimal box, and saving keeps it.
+            Add("Double", "welteraMin", "1");
+            Assert.Equal("", site.InputValue("ASPxDecimalPlace"));
+            Save("welteraMax", "5");
+            Assert.Equal("", site.InputValue("ASPxDecimalPlace"));
         }
 
         [Fact]

@@ -69,11 +69,9 @@ namespace TalleNo.CONTROLTEMPLATES.TalleNo
                         decimalPlaces = 0;
                     }
 
-                    // Negative enum values, such as the automatic format, appear in the editor as
-                    // 0 decimal places.
-                    if (decimalPlaces < 0) decimalPlaces = 0;
-
-                    this.ASPxDecimalPlace.Value = decimalPlaces;
+                    // Negative enum values, such as the automatic format, open as a blank box,
+                    // and saving a blank box keeps the format.
+                    this.ASPxDecimalPlace.Value = decimalPlaces >= 0 ? (object)decimalPlaces : null;
 
                     // A bound that is not set (double.MinValue or double.MaxValue) opens as a blank box.
                     welteraMax.Value = welteraDouble.MaximumValue != double.MaxValue ? (object)DoubleToDecimal(welteraDouble.MaximumValue) : null;
