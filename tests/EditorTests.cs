@@ -94,7 +94,7 @@ namespace Tests
             Assert.Contains("<option selected=\"selected\" value=\"1\">", site.Html);
             Assert.Equal("Title", site.InputValue("WelteraFieldHide"));
             string script = "Field_" + column + "_AZUxCheckBox').title='" + column + "'; ";
-            Assert.Contains(script + "$(document).ready(function() { $(\"textarea[title='Title']\").val(navigator.col0); hideColumn(\"Title\");", site.Get("Lists/Editors/NewForm.aspx"));
+            Assert.Contains(script + "$(document).ready(function() { navigator.col0 = $(\"textarea[title='Title']\").val(); showColumn(\"Title\");", site.Get("Lists/Editors/NewForm.aspx"));
             site.Get("_layouts/15/FldEdit.aspx?List=Editors&Field=" + column);
 
             Save("BoolDefaultValue", "0", "WelteraFieldHide", "");

@@ -128,6 +128,7 @@ namespace Tests
             Assert.Equal("True", Shown(site, "Notify"));
             Edit(site);
             Assert.Contains("checked", Tag(site, "Field_Notify_AZUxCheckBox"));
+            Assert.Contains("navigator.col0 = $(\"textarea[title='Notes']\").val(); showColumn(\"Notes\"); });", site.Html);
             Save(site, Name(site, "Notify", "_AZUxCheckBox"), "");
             Assert.Equal("False", Shown(site, "Notify"));
         }

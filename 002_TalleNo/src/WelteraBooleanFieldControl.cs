@@ -62,8 +62,8 @@ namespace TalleNo
                         {
                             // For each listed column the script shows its form row when checked
                             // and hides it when unchecked; the title is put into the script
-                            // without encoding.
-                            fce += string.Format(@" $(""textarea[title='{0}']"").val(navigator.{1}); if(s.GetChecked()) {{showColumn(""{0}""); }} else {{ hideColumn(""{0}"");  }}", cols[i].Trim(), "col" + i);
+                            // encoded, its apostrophes escaped for the selector too.
+                            fce += string.Format(@" $(""textarea[title='{2}']"").val(navigator.{1}); if(s.GetChecked()) {{showColumn(""{0}""); }} else {{ hideColumn(""{0}"");  }}", SPHttpUtility.EcmaScriptStringLiteralEncode(cols[i].Trim()), "col" + i, SPHttpUtility.EcmaScriptStringLiteralEncode(cols[i].Trim().Replace("'", "\\'")));
                         }
                         // Rows are matched by label text equal to the column title, with child
                         // elements removed, so a title that only starts with the name does not
@@ -115,9 +115,10 @@ namespace TalleNo
                     this.WelteraCtrl.Text = "";
                     for (int i = 0; i < cols.Length; i++)
                     {
-                        // On page load every listed row is hidden, whatever the starting state of
-                        // the checkbox.
-                        fce += string.Format(@" $(""textarea[title='{0}']"").val(navigator.{1}); hideColumn(""{0}""); ", cols[i].Trim(), "col" + i);
+                        // On page load each listed row is shown when the checkbox is checked and
+                        // hidden otherwise; its textarea's value is kept in navigator.colN, which
+                        // a toggle puts back.
+                        fce += string.Format(@" navigator.{1} = $(""textarea[title='{2}']"").val(); {3}(""{0}""); ", SPHttpUtility.EcmaScriptStringLiteralEncode(cols[i].Trim()), "col" + i, SPHttpUtility.EcmaScriptStringLiteralEncode(cols[i].Trim().Replace("'", "\\'")), this.WelteraCtrl.Checked ? "showColumn" : "hideColumn");
                     }
                     fce += @"}); function hideColumn(c) {  $("".ms-formlabel h3 nobr"").filter(function() {    var thisText = $.trim($(this).clone().children().remove().end().text());    return thisText.indexOf(c) === 0 && thisText.length === c.length;  }).closest(""tr"").hide(); }  function showColumn(c) {  $("".ms-formlabel h3 nobr"").filter(function() {    var thisText = $.trim($(this).clone().children().remove().end().text());    return thisText.indexOf(c) === 0 && thisText.length === c.length;  }).closest(""tr"").show(); }";
                 }
@@ -171,12 +172,10 @@ namespace TalleNo
             get
             {
                 this.EnsureChildControls();
-                // In display mode the value comes from the field default, true only when it is
-                // "1", not from the item.
+                // In display mode the value is the item's stored value.
                 if (base.ControlMode == SPControlMode.Display)
                 {
-                    SPFieldBoolean boolValue = (SPFieldBoolean)base.Field;
-                    return (boolValue.DefaultValue == "1");
+                    return base.ItemFieldValue;
                 }
                 return ((DevExpress.Web.ASPxEditors.ASPxCheckBox)this.WelteraEdit).Checked;
             }
