@@ -191,6 +191,7 @@ namespace Tests
             Assert.Equal("", site.InputValue("WelteraToolTip"));
             site.Get("Lists/Editors/NewForm.aspx");
             Assert.Matches("type=\"radio\"[^>]*id=\"[^\"]*Field_" + column + "_ctl00_2\"[^>]*/><label[^>]*>Blue</label>", site.Html);
+            Assert.Matches("id=\"[^\"]*Field_" + column + "_ctl00_0\"[^>]*checked[^>]*/><label[^>]*>Red</label>", site.Html);
         }
 
         [Fact]

@@ -149,8 +149,7 @@ namespace TalleNo
         }
 
         /// <summary>
-        /// Selections are read from ItemFieldValue, not from value, which is used only for change
-        /// detection; ItemFieldValue is cast to string.
+        /// Clears the earlier selection and selects value, which is cast to string.
         /// </summary>
         protected override void SetFieldControlValue(object value)
         {
@@ -162,23 +161,25 @@ namespace TalleNo
                 WelteraChoiceField field = (WelteraChoiceField)this.Field;
                 if (field != null)
                 {
+                    this.WelteraCtrl.SelectedIndex = -1;
+                    if (RadioButton2 != null) RadioButton2.Checked = false;
                     for (int i = 0; i < (this.NumberOfChoices); i++)
                     {
                         string strChoice = field.Choices[i];
-                        // Every choice equal to the stored string is selected; no match leaves
+                        // Every choice equal to the value's string is selected; no match leaves
                         // flag true.
-                        if (strChoice == ((string)this.ItemFieldValue))
+                        if (strChoice == ((string)value))
                         {
                             this.WelteraCtrl.Items[i].Selected = true;
                             flag = false;
                         }
                     }
-                    // A stored value matching no choice, null included, checks the fill-in button
-                    // and puts the stored value in the text box.
+                    // A value matching no choice, null included, checks the fill-in button and
+                    // puts the value in the text box.
                     if (field.FillInChoice && flag)
                     {
                         RadioButton2.Checked = true;
-                        this.FillInTextBoxControl.Text = (string)this.ItemFieldValue;
+                        this.FillInTextBoxControl.Text = (string)value;
                     }
                 }
             }
