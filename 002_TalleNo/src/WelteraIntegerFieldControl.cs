@@ -50,8 +50,8 @@ namespace TalleNo {
                     ((ASPxTextBoxBase)WelteraCtrl).MaxLength = azf.MaxLength;
                 }
 
-                // The editor is set to Float even though this is the integer field control.
-                WelteraCtrl.NumberType = SpinEditNumberType.Float;
+                // The editor takes whole numbers only, as the field's values are.
+                WelteraCtrl.NumberType = SpinEditNumberType.Integer;
 
                 Controls.Add(WelteraEdit);
             }

@@ -102,7 +102,7 @@ namespace DevExpress.Web.ASPxEditors
         protected override void RenderContents(HtmlTextWriter writer) { writer.WriteEncodedText(Text); }
     }
 
-    public enum SpinEditNumberType { Float }
+    public enum SpinEditNumberType { Float, Integer }
 
     public class ASPxSpinEdit : ASPxTextBoxBase
     {
