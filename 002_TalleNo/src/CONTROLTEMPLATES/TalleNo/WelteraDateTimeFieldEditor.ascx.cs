@@ -49,7 +49,7 @@ namespace TalleNo.CONTROLTEMPLATES.TalleNo
                     }
                     else if (!string.IsNullOrEmpty(WelteraDateTime.DefaultValue))
                     {
-                        ASPxDateTimeStatic.Value = Convert.ToDateTime(WelteraDateTime.DefaultValue);
+                        ASPxDateTimeStatic.Value = Convert.ToDateTime(WelteraDateTime.DefaultValue, System.Globalization.CultureInfo.InvariantCulture);
                         DateTimeDefaultValue.SelectedIndex = 2;
                     }
                 }
@@ -67,13 +67,14 @@ namespace TalleNo.CONTROLTEMPLATES.TalleNo
             else
                 WelteraDateTime.DisplayFormat = SPDateTimeFieldFormatType.DateTime;
             // Indexes 0 and 1 store the radio list's own value. Any other index stores the picker
-            // date as text, for example "2024/03/05 14:30:00".
+            // date as culture-invariant text, for example "2024/03/05 14:30:00"; a cleared picker
+            // leaves the default as it was.
             if (DateTimeDefaultValue.SelectedIndex == 0)
                 WelteraDateTime.DefaultValue = DateTimeDefaultValue.SelectedValue;
             else if (DateTimeDefaultValue.SelectedIndex == 1)
                 WelteraDateTime.DefaultValue = DateTimeDefaultValue.SelectedValue;
-            else
-                WelteraDateTime.DefaultValue = Convert.ToDateTime(ASPxDateTimeStatic.Value).ToString("yyyy/MM/dd HH:mm:ss");
+            else if (ASPxDateTimeStatic.Value != null)
+                WelteraDateTime.DefaultValue = Convert.ToDateTime(ASPxDateTimeStatic.Value).ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }
