@@ -94,7 +94,7 @@ namespace Tests
             Assert.Contains("<option selected=\"selected\" value=\"1\">", site.Html);
             Assert.Equal("Title", site.InputValue("WelteraFieldHide"));
             string script = "Field_" + column + "_AZUxCheckBox').title='" + column + "'; ";
-            Assert.Contains(script + "$(document).ready(function() { $(\"textarea[title='Title']\").val(navigator.col0); hideColumn(\"Title\");", site.Get("Lists/Editors/NewForm.aspx"));
+            Assert.Contains(script + "$(document).ready(function() { navigator.col0 = $(\"textarea[title='Title']\").val(); showColumn(\"Title\");", site.Get("Lists/Editors/NewForm.aspx"));
             site.Get("_layouts/15/FldEdit.aspx?List=Editors&Field=" + column);
 
             Save("BoolDefaultValue", "0", "WelteraFieldHide", "");
@@ -141,6 +141,12 @@ namespace Tests
             Assert.Equal("", site.InputValue("welteraMin"));
             Assert.Equal("", site.InputValue("welteraMax"));
             Assert.Contains("<title>DispForm</title>", NewItem("_AZUxDoubleEdit", "3.5"));
+
+            // A column of automatic format reopens with a blank decimal box, and saving keeps it.
+            Add("Double", "welteraMin", "1");
+            Assert.Equal("", site.InputValue("ASPxDecimalPlace"));
+            Save("welteraMax", "5");
+            Assert.Equal("", site.InputValue("ASPxDecimalPlace"));
         }
 
         [Fact]
@@ -185,6 +191,7 @@ namespace Tests
             Assert.Equal("", site.InputValue("WelteraToolTip"));
             site.Get("Lists/Editors/NewForm.aspx");
             Assert.Matches("type=\"radio\"[^>]*id=\"[^\"]*Field_" + column + "_ctl00_2\"[^>]*/><label[^>]*>Blue</label>", site.Html);
+            Assert.Matches("id=\"[^\"]*Field_" + column + "_ctl00_0\"[^>]*checked[^>]*/><label[^>]*>Red</label>", site.Html);
         }
 
         [Fact]

@@ -128,6 +128,7 @@ namespace Tests
             Assert.Equal("True", Shown(site, "Notify"));
             Edit(site);
             Assert.Contains("checked", Tag(site, "Field_Notify_AZUxCheckBox"));
+            Assert.Contains("navigator.col0 = $(\"textarea[title='Notes']\").val(); showColumn(\"Notes\"); });", site.Html);
             Save(site, Name(site, "Notify", "_AZUxCheckBox"), "");
             Assert.Equal("False", Shown(site, "Notify"));
         }
@@ -155,6 +156,16 @@ namespace Tests
             Assert.Equal("12.5", site.InputValue("Field_Price_AZUxDoubleEdit"));
             Save(site, Name(site, "Price", "_AZUxDoubleEdit"), "1000");
             Assert.Equal("1000", Shown(site, "Price"));
+        }
+
+        [Fact]
+        public void RequiredNumberColumnsLeftEmptyAreNotSaved()
+        {
+            var site = new Site();
+            site.Get("Lists/Required/NewForm.aspx");
+            string html = site.Post(new Dictionary<string, string> { { site.InputName("Text_Title"), "Item" }, { Site.Attr(Tag(site, "value=\"Save\""), "name"), "Save" } });
+            Assert.Contains("Amount is required", html);
+            Assert.Contains("Count is required", html);
         }
 
         [Fact]

@@ -50,8 +50,8 @@ namespace TalleNo {
                     ((ASPxTextBoxBase)WelteraCtrl).MaxLength = azf.MaxLength;
                 }
 
-                // The editor is set to Float even though this is the integer field control.
-                WelteraCtrl.NumberType = SpinEditNumberType.Float;
+                // The editor takes whole numbers only, as the field's values are.
+                WelteraCtrl.NumberType = SpinEditNumberType.Integer;
 
                 Controls.Add(WelteraEdit);
             }
@@ -87,6 +87,11 @@ namespace TalleNo {
                         if (maxValue != double.MaxValue) {
                             maxValue *= 100.0;
                         }
+                    }
+                    // A required value left empty fails, as it does in the base controls.
+                    if (snf.Required && string.IsNullOrEmpty(Text)) {
+                        IsValid = false;
+                        ErrorMessage = WelteraEdit.ValidationSettings.RequiredField.ErrorText;
                     }
                     ValidateNumber(minValue, maxValue);
                 }
