@@ -50,9 +50,9 @@ namespace CalsaVio.Core
                 return sourceWithFile;
 
             // The split limit of 2 keeps any later commas inside the key.
-            string[] FileSorce = sourceWithFile.Split(new char[] { ',' }, 2);
+            string[] fileAndKey = sourceWithFile.Split(new char[] { ',' }, 2);
 
-            return Trans("$Resources:" + FileSorce[1], FileSorce[0], lang); 
+            return Trans("$Resources:" + fileAndKey[1], fileAndKey[0], lang); 
 
 
         }

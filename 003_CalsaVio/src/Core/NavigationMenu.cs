@@ -34,7 +34,7 @@ namespace CalsaVio.Core
     /// </summary>
     public class NavigationMenu : baseSite
     {
-        readonly string DRF = "WELTERA.Menu";
+        readonly string defaultResourceFile = "WELTERA.Menu";
        
 
         public NavigationMenu(SPSite siteCollection) : base(siteCollection) { this.siteCollection = siteCollection; }
@@ -69,7 +69,7 @@ namespace CalsaVio.Core
                 }
                 if (addnew)
                 {
-                    node = new SPNavigationNode(l.Trans(nmenu[0].Text, DRF, lang), nmenu[0].Url, true);
+                    node = new SPNavigationNode(l.Trans(nmenu[0].Text, defaultResourceFile, lang), nmenu[0].Url, true);
                     // A heading whose text contains "about_company" goes first; all others are
                     // appended last.
                     if (nmenu[0].Text.Contains("about_company"))
@@ -82,7 +82,7 @@ namespace CalsaVio.Core
                         // Child URLs are prefixed with the web's server-relative URL, e.g.
                         // "/sites/hr" + "/Lists/News" gives "/sites/hr/Lists/News" (the root web's
                         // "/" adds nothing). The heading URL is used as given.
-                        SPNavigationNode child = new SPNavigationNode(l.Trans(nmenu[i].Text, DRF, lang), root.ServerRelativeUrl.TrimEnd('/') + nmenu[i].Url, true);
+                        SPNavigationNode child = new SPNavigationNode(l.Trans(nmenu[i].Text, defaultResourceFile, lang), root.ServerRelativeUrl.TrimEnd('/') + nmenu[i].Url, true);
                         node.Children.AddAsLast(child);
                     }
                     node.Update();

@@ -12,22 +12,20 @@ namespace CalsaVio.Core
     /// </summary>
     public class ResourceCopy
     {
-        string GetWebAppURL(SPWebApplication p_SPWebApplication)
+        string GetWebAppPath(SPWebApplication webApplication)
         {
-            string CompletePath = string.Empty;
             // Physical IIS directory of the Default zone, with SharePoint falling back to another
             // zone's settings when Default has none.
-            CompletePath = p_SPWebApplication.GetIisSettingsWithFallback(SPUrlZone.Default).Path.ToString();
-            return CompletePath;
+            return webApplication.GetIisSettingsWithFallback(SPUrlZone.Default).Path.ToString();
         }
 
-        public void DoCopy(SPWebApplication p_SPWebApplication)
+        public void DoCopy(SPWebApplication webApplication)
         {
            
-            string webAppURL = GetWebAppURL(p_SPWebApplication);
+            string webAppPath = GetWebAppPath(webApplication);
             try
             {
-                webAppURL = Path.Combine(webAppURL, "App_GlobalResources");
+                webAppPath = Path.Combine(webAppPath, "App_GlobalResources");
                 // Version 15 selects the matching hive folder.
                 string resPath = SPUtility.GetVersionedGenericSetupPath("Resources", 15);
                 if (Directory.Exists(resPath))
@@ -38,7 +36,7 @@ namespace CalsaVio.Core
                         string filename = Path.GetFileName(sf);
                         if (filename.StartsWith("WELTERA."))
                         {
-                            string destfile = Path.Combine(webAppURL, filename);
+                            string destfile = Path.Combine(webAppPath, filename);
                             // Existing files are overwritten. Any failure silently stops the copy,
                             // and files already copied stay in place.
                             File.Copy(sf, destfile, true);

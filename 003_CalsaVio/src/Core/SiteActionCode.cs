@@ -17,7 +17,7 @@ namespace CalsaVio.Core
     {
         protected override void CreateChildControls()
         {
-            string DRF = "WELTERA.Menu";
+            string defaultResourceFile = "WELTERA.Menu";
             Localization l = new Localization();
             SubMenuTemplate Main = new SubMenuTemplate();
             Main.Text = "$Resources: siteaction_CalsaVio";
@@ -64,13 +64,13 @@ namespace CalsaVio.Core
             Notifications.ClientOnClickNavigateUrl = "/_layouts/CalsaVio/Notifications.aspx";
             Main.Controls.Add(Notifications);
 
-            MenuItemTemplate Lic = new MenuItemTemplate("$Resources: siteaction_license_agreement");
+            MenuItemTemplate License = new MenuItemTemplate("$Resources: siteaction_license_agreement");
            
-            Lic.Description = "$Resources: siteaction_license_agreement_desk";
-            Lic.ImageUrl = "/_layouts/images/CalsaVio/aplicense.png";
-            Lic.Sequence = 99;
-            Lic.ClientOnClickNavigateUrl = "/_layouts/CalsaVio/LicenseAgreement.aspx";
-            Main.Controls.Add(Lic);
+            License.Description = "$Resources: siteaction_license_agreement_desk";
+            License.ImageUrl = "/_layouts/images/CalsaVio/aplicense.png";
+            License.Sequence = 99;
+            License.ClientOnClickNavigateUrl = "/_layouts/CalsaVio/LicenseAgreement.aspx";
+            Main.Controls.Add(License);
 
             MenuItemTemplate About = new MenuItemTemplate("$Resources: siteaction_about");
             About.Description = "$Resources: siteaction_about_desk";
@@ -101,7 +101,7 @@ namespace CalsaVio.Core
             // own items. Once a text is resolved it no longer starts with "$Resources:", so later
             // passes leave it as it is.
             for (int i = 0; i < Main.Controls.Count; i++)
-                l.Translate(Main, DRF);
+                l.Translate(Main, defaultResourceFile);
             
         }
 

@@ -17,7 +17,7 @@ namespace CalsaVio.Core
         }
         private static void catchError(Exception errExp)
         {
-            Weltera.Activation.logrotate.catchError(errExp);
+            logrotate.catchError(errExp);
         }
         static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {

@@ -32,7 +32,7 @@ namespace CalsaVio.Core
 
                 // Indexing by title throws ArgumentException when the list is missing; this one is
                 // not caught.
-                SPList assetRequestList = web.Lists[listName];
+                SPList list = web.Lists[listName];
 
                 try
                 {
@@ -41,10 +41,9 @@ namespace CalsaVio.Core
                 }
                 catch (ArgumentException)
                 {
-                    Guid historyListId;
                     // Missing history and task lists are created hidden so they stay out of site
                     // navigation.
-                    historyListId = web.Lists.Add(historyListName, "", SPListTemplateType.WorkflowHistory);
+                    Guid historyListId = web.Lists.Add(historyListName, "", SPListTemplateType.WorkflowHistory);
                     historyList = web.Lists[historyListId];
                     historyList.Hidden = true;
                     historyList.Update();
@@ -57,8 +56,7 @@ namespace CalsaVio.Core
                 }
                 catch (ArgumentException)
                 {
-                    Guid taskListId;
-                    taskListId = web.Lists.Add(taskListName, "", SPListTemplateType.Tasks);
+                    Guid taskListId = web.Lists.Add(taskListName, "", SPListTemplateType.Tasks);
                     taskList = web.Lists[taskListId];
                     taskList.Hidden = true;
                     taskList.Update();
@@ -73,13 +71,13 @@ namespace CalsaVio.Core
                 // Starts on item creation only, not on edits; users can also start it by hand.
                 wfAssociation.AutoStartCreate = true;
                 wfAssociation.AutoStartChange = false;
-                if (assetRequestList.WorkflowAssociations.GetAssociationByName(template.Name, System.Globalization.CultureInfo.CurrentCulture) == null)
+                if (list.WorkflowAssociations.GetAssociationByName(template.Name, System.Globalization.CultureInfo.CurrentCulture) == null)
                 {
-                    assetRequestList.WorkflowAssociations.Add(wfAssociation);
+                    list.WorkflowAssociations.Add(wfAssociation);
                 }
                 wfAssociation.Enabled = true;
 
-                assetRequestList.Update();
+                list.Update();
                 web.AllowUnsafeUpdates = false;
                 web.Dispose();
             }
@@ -91,12 +89,12 @@ namespace CalsaVio.Core
             {
                 web = site.OpenWeb();
                 web.AllowUnsafeUpdates = true;
-                SPList rfcList = web.Lists[listName];
+                SPList list = web.Lists[listName];
 
                 // The association named workflowName is removed.
-                rfcList.WorkflowAssociations.Remove(rfcList.WorkflowAssociations.GetAssociationByName(workflowName, System.Globalization.CultureInfo.CurrentCulture));
+                list.WorkflowAssociations.Remove(list.WorkflowAssociations.GetAssociationByName(workflowName, System.Globalization.CultureInfo.CurrentCulture));
 
-                    rfcList.Update();
+                    list.Update();
                     web.AllowUnsafeUpdates = false;
                     web.Dispose();
             }
@@ -109,12 +107,12 @@ namespace CalsaVio.Core
                 web = site.OpenWeb();
             
                 web.AllowUnsafeUpdates = true;
-                SPList rfcList = web.Lists[listName];
+                SPList list = web.Lists[listName];
 
                 // Only the first association is re-saved.
-                rfcList.WorkflowAssociations.Update(rfcList.WorkflowAssociations[0]);
+                list.WorkflowAssociations.Update(list.WorkflowAssociations[0]);
 
-                rfcList.Update();
+                list.Update();
                 web.AllowUnsafeUpdates = false;
                 web.Dispose();
             }
