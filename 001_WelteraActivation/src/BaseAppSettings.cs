@@ -4,8 +4,7 @@ namespace Weltera.Activation
     {
         public object Read(string Name)
         {
-            string val = "";
-            return val;
+            return "";
         }
         public void Write(string Name, object data)
         {

@@ -7,19 +7,19 @@ namespace Weltera.Activation
     {
         public object Read(string Name)
         {
-            string Data = "";
+            string data = "";
             try
             {
-                Data = System.IO.File.ReadAllText(Name,Encoding.UTF8);
+                data = File.ReadAllText(Name,Encoding.UTF8);
             }
             catch { }
-            return Data ;
+            return data;
         }
         public void Write(string Name, object data)
         {
             try
             {
-                System.IO.File.WriteAllText(Name, data.ToString(),Encoding.UTF8);
+                File.WriteAllText(Name, data.ToString(),Encoding.UTF8);
             }
             catch { }
 

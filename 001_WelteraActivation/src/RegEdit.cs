@@ -5,11 +5,9 @@ namespace Weltera.Activation
 {
     public class RegEdit : IEdit
     {
-        // Fields
         private Microsoft.Win32.RegistryKey GlobalReg;
         private static string DefaultRegKeyPath = "software\\Weltera";
 
-        // Methods
         private void CreateSubKey(string KeyPath, bool LocalMachine)
         {
             Microsoft.Win32.RegistryKey reg;
@@ -22,29 +20,28 @@ namespace Weltera.Activation
                 reg = Microsoft.Win32.Registry.CurrentUser;
             }
             string path = "";
-            string FileName = "";
+            string KeyName = "";
             try
             {
                 path = KeyPath.Substring(0, KeyPath.LastIndexOf('\\'));
-                FileName = KeyPath.Substring(KeyPath.LastIndexOf('\\') + 1);
+                KeyName = KeyPath.Substring(KeyPath.LastIndexOf('\\') + 1);
                 this.GlobalReg = reg.OpenSubKey(path, true);
-                this.GlobalReg.CreateSubKey(FileName).Close();
+                this.GlobalReg.CreateSubKey(KeyName).Close();
                 this.GlobalReg.Close();
             }
-            catch (NullReferenceException e1)
+            catch (NullReferenceException)
             {
                 if (path.Length > 0)
                 {
                     this.CreateSubKey(path, LocalMachine);
                 }
                 this.GlobalReg = reg.OpenSubKey(path, true);
-                this.GlobalReg.CreateSubKey(FileName).Close();
+                this.GlobalReg.CreateSubKey(KeyName).Close();
                 this.GlobalReg.Close();
-                string welcome = e1.Message.Trim();
             }
             catch (System.Security.SecurityException ex)
             {
-                ErrorReport(ex.Message.ToString());
+                ErrorReport(ex.Message);
             }
             catch
             {
@@ -67,14 +64,13 @@ namespace Weltera.Activation
                 reg.DeleteSubKey(KeyPath);
                 val = true;
             }
-            catch (NullReferenceException e1)
+            catch (NullReferenceException)
             {
-                string welcome = e1.Message.Trim();
                 return false;
             }
             catch (System.Security.SecurityException ex)
             {
-                ErrorReport(ex.Message.ToString());
+                ErrorReport(ex.Message);
             }
             catch
             {
@@ -103,14 +99,13 @@ namespace Weltera.Activation
                     this.GlobalReg.Close();
                 }
             }
-            catch (NullReferenceException e1)
+            catch (NullReferenceException)
             {
-                string welcome = e1.Message.Trim();
                 return false;
             }
             catch (System.Security.SecurityException ex)
             {
-                ErrorReport(ex.Message.ToString());
+                ErrorReport(ex.Message);
             }
             catch
             {
@@ -121,7 +116,7 @@ namespace Weltera.Activation
         {
              logrotate.catchError(ex);
         }
-        private string getFileName(string data)
+        private string getEntryName(string data)
         {
             return data.Substring(data.LastIndexOf("\\") + 1);
         }
@@ -146,21 +141,20 @@ namespace Weltera.Activation
                     this.GlobalReg.Close();
                 }
             }
-            catch (NullReferenceException e1)
+            catch (NullReferenceException)
             {
-                string welcome = e1.Message.Trim();
                 return null;
             }
             catch (System.Security.SecurityException ex)
             {
-                ErrorReport(ex.Message.ToString());
+                ErrorReport(ex.Message);
             }
             catch
             {
             }
             return val;
         }
-        private string getPathLocation(string data)
+        private string getKeyPath(string data)
         {
             return data.Substring(0, data.LastIndexOf("\\"));
         }
@@ -169,8 +163,8 @@ namespace Weltera.Activation
             string KeyPath = DefaultRegKeyPath;
             if (Name.Contains("\\"))
             {
-                KeyPath = getPathLocation(Name);
-                Name = getFileName(Name);
+                KeyPath = getKeyPath(Name);
+                Name = getEntryName(Name);
             }
             return Read(KeyPath, Name, true);
         }
@@ -195,14 +189,13 @@ namespace Weltera.Activation
                     this.GlobalReg.Close();
                 }
             }
-            catch (NullReferenceException e1)
+            catch (NullReferenceException)
             {
-                string welcome = e1.Message.Trim();
                 return null;
             }
             catch (System.Security.SecurityException ex)
             {
-                ErrorReport(ex.Message.ToString());
+                ErrorReport(ex.Message);
             }
             catch
             {
@@ -230,13 +223,12 @@ namespace Weltera.Activation
                     this.GlobalReg.Close();
                 }
             }
-            catch (NullReferenceException e1)
+            catch (NullReferenceException)
             {
-                string welcome = e1.Message.Trim();
             }
             catch (System.Security.SecurityException ex)
             {
-                ErrorReport(ex.Message.ToString());
+                ErrorReport(ex.Message);
             }
             catch
             {
@@ -252,8 +244,8 @@ namespace Weltera.Activation
             string KeyPath = DefaultRegKeyPath;
             if (Name.Contains("\\"))
             {
-                KeyPath = getPathLocation(Name);
-                Name = getFileName(Name);
+                KeyPath = getKeyPath(Name);
+                Name = getEntryName(Name);
             }
             this.Write(KeyPath, Name, data, true);
         }
@@ -265,7 +257,7 @@ namespace Weltera.Activation
             }
             Microsoft.Win32.RegistryKey reg;
             string path = KeyPath.Substring(0, Math.Max(KeyPath.LastIndexOf('\\'), 0));
-            string FileName = KeyPath.Substring(KeyPath.LastIndexOf('\\') + 1);
+            string KeyName = KeyPath.Substring(KeyPath.LastIndexOf('\\') + 1);
             if (LocalMachine)
             {
                 reg = Microsoft.Win32.Registry.LocalMachine;
@@ -285,28 +277,27 @@ namespace Weltera.Activation
                 else
                 {
                     this.GlobalReg = reg.OpenSubKey(path, true);
-                    using (Microsoft.Win32.RegistryKey sub = this.GlobalReg.CreateSubKey(FileName)) sub.SetValue(EntryName, data);
+                    using (Microsoft.Win32.RegistryKey sub = this.GlobalReg.CreateSubKey(KeyName)) sub.SetValue(EntryName, data);
                     this.GlobalReg.Close();
                 }
             }
-            catch (NullReferenceException ex)
+            catch (NullReferenceException)
             {
                 if (path.Length > 0)
                 {
                     this.CreateSubKey(path, LocalMachine);
                 }
                 this.GlobalReg = reg.OpenSubKey(path, true);
-                using (Microsoft.Win32.RegistryKey sub = this.GlobalReg.CreateSubKey(FileName)) sub.SetValue(EntryName, data);
+                using (Microsoft.Win32.RegistryKey sub = this.GlobalReg.CreateSubKey(KeyName)) sub.SetValue(EntryName, data);
                 this.GlobalReg.Close();
-                ex.Message.Trim();
             }
             catch (System.Security.SecurityException er1)
             {
-                ErrorReport(er1.Message.ToString());
+                ErrorReport(er1.Message);
             }
             catch (Exception er2)
             {
-                ErrorReport(er2.Message.ToString());
+                ErrorReport(er2.Message);
             }
         }
     }

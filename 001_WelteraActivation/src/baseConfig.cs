@@ -2,7 +2,6 @@ namespace Weltera.Activation
 {
     public class baseConfig
     {
-        // Fields
         public const string license = "licensekey";
         public const string OpenWeb = "~";
      

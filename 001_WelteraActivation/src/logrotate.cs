@@ -7,16 +7,15 @@ namespace Weltera.Activation
     {
         public static void catchError(Exception errExp)
         {
-                catchError(errExp.Message.ToString() + "\r\n" + errExp.StackTrace.ToString());
+                catchError(errExp.Message + "\r\n" + errExp.StackTrace.ToString());
         }
         public static void catchError(string error)
         {
             try
             {
-                string strMsg = string.Empty;
-                string FFileName = @"C:\\WelteraLog.log";
-                strMsg = string.Format("{0}: {1}", DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), error);
-                using (StreamWriter sw = new StreamWriter(FFileName, true))
+                string fileName = @"C:\\WelteraLog.log";
+                string strMsg = string.Format("{0}: {1}", DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), error);
+                using (StreamWriter sw = new StreamWriter(fileName, true))
                 {
                     sw.WriteLine(strMsg);
                     sw.Flush();
@@ -26,7 +25,7 @@ namespace Weltera.Activation
 
 
             }
-            catch (Exception er1) { }
+            catch { }
         }
     }
 }
