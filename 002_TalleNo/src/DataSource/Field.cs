@@ -11,7 +11,7 @@ namespace TalleNo.DataSource
         /// <summary>
         /// Both values default to empty strings, matching the DefaultValue attributes below.
         /// </summary>
-        private string ID = string.Empty;
+        private string id = string.Empty;
 
         private string name = string.Empty;
 
@@ -27,7 +27,7 @@ namespace TalleNo.DataSource
         public Field(string name, string id)
         {
             Name = name;
-            ID = id;
+            this.id = id;
         }
 
         /// <summary>
@@ -41,11 +41,11 @@ namespace TalleNo.DataSource
         {
             get
             {
-                return ID;
+                return id;
             }
             set
             {
-                ID = value;
+                id = value;
             }
         }
 
