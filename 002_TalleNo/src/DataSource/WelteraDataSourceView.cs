@@ -148,11 +148,11 @@ namespace TalleNo.DataSource
         {
             // ListId must be a GUID string; the Guid constructor throws on any other format before
             // the null check is reached.
-            SPList l = web.Lists[new Guid(this.dataSourceOwner.ListId)];
-            if (l == null)
+            SPList list = web.Lists[new Guid(this.dataSourceOwner.ListId)];
+            if (list == null)
                 throw new Exception("Can not load the list ID: " + this.dataSourceOwner.ListId + ". Change the ListName property of the data source.");
 
-            return l;
+            return list;
         }
         #endregion
 
