@@ -363,8 +363,7 @@ namespace TalleNo.DataSource
                 queryContent.Append("        <Value Type=\"Counter\">" + System.Security.SecurityElement.Escape(Convert.ToString(new ArrayList(keys.Values)[0])) + "</Value> ");
                 queryContent.Append("        </Eq> ");
                 queryContent.Append("    </Where> ");
-                string q = queryContent.ToString();
-                query.Query = q;
+                query.Query = queryContent.ToString();
 
                 // Unsafe updates are enabled for the write only, and the finally block resets them
                 // even if Delete throws.
@@ -413,8 +412,7 @@ namespace TalleNo.DataSource
                 SPQuery query = new SPQuery();
                 StringBuilder queryContent = new StringBuilder();
 
-                string q = queryContent.ToString();
-                query.Query = q;
+                query.Query = queryContent.ToString();
                 web.AllowUnsafeUpdates = true;
                 SPListItem item = list.Items.Add();
                 foreach (DictionaryEntry pair in values)
@@ -473,8 +471,7 @@ namespace TalleNo.DataSource
                 queryContent.Append("      </Eq> ");
                 queryContent.Append("    </Where> ");
 
-                string q = queryContent.ToString();
-                query.Query = q;
+                query.Query = queryContent.ToString();
                 web.AllowUnsafeUpdates = true;
                 SPListItemCollection sharepointItems = list.GetItems(query);
                 //Only 1 item in collection
