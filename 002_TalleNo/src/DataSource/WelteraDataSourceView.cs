@@ -211,8 +211,8 @@ namespace TalleNo.DataSource
                 // MaximumRows was.
                 query.RowLimit = 1000;
                 // OrderBy Definition
-                StringBuilder orderBy = new StringBuilder();
-                orderBy.AppendLine("         <OrderBy>");
+                StringBuilder queryContent = new StringBuilder();
+                queryContent.AppendLine("         <OrderBy>");
                 // sort mirrors the OrderBy as a DataView sort expression, e.g. "Title DESC,Created";
                 // each field carries its own direction.
                 StringBuilder sort = new StringBuilder();
@@ -220,7 +220,7 @@ namespace TalleNo.DataSource
                 {
                     bool ascendingOrder = dataSourceOwner.SortWayField1 == SortWay.Increase;
                     sort.Append(dataSourceOwner.SortField1);
-                    orderBy.AppendLine("         <FieldRef Name=\"" + dataSourceOwner.SortField1 + "\"  Ascending=\"" + ascendingOrder.ToString() + "\"/>");
+                    queryContent.AppendLine("         <FieldRef Name=\"" + dataSourceOwner.SortField1 + "\"  Ascending=\"" + ascendingOrder.ToString() + "\"/>");
 
                     if (dataSourceOwner.SortField2 != string.Empty && dataSourceOwner.SortField2 != null)
                     {
@@ -228,14 +228,14 @@ namespace TalleNo.DataSource
                             sort.Append(" DESC");
                         sort.Append("," + dataSourceOwner.SortField2);
                         ascendingOrder = dataSourceOwner.SortWayField2 == SortWay.Increase;
-                        orderBy.AppendLine("         <FieldRef Name=\"" + dataSourceOwner.SortField2 + "\"  Ascending=\"" + ascendingOrder.ToString() + "\"/>");
+                        queryContent.AppendLine("         <FieldRef Name=\"" + dataSourceOwner.SortField2 + "\"  Ascending=\"" + ascendingOrder.ToString() + "\"/>");
                     }
                     if (!ascendingOrder)
                         sort.Append(" DESC");
                 }
                 else //sort by ID for datasource
-                    orderBy.AppendLine("              <FieldRef Name=\"ID\" />");
-                orderBy.AppendLine("         </OrderBy>");
+                    queryContent.AppendLine("              <FieldRef Name=\"ID\" />");
+                queryContent.AppendLine("         </OrderBy>");
                 StringBuilder whereClause = new StringBuilder();
 
                 // Where parameters take priority; QueryString and CascadeFilter apply only when
@@ -243,39 +243,39 @@ namespace TalleNo.DataSource
                 // are set.
                 if (this.dataSourceOwner.WhereParameters.Count > 0)
                 {
-                    orderBy.AppendLine("         <Where>");
+                    queryContent.AppendLine("         <Where>");
                     // The where parameters produce two forms: CAML for the server query and a
                     // DataView RowFilter expression for the client-side filter.
-                    dataSourceOwner.WhereParameters.ToCAMLCode(orderBy);
+                    dataSourceOwner.WhereParameters.ToCAMLCode(queryContent);
                     dataSourceOwner.WhereParameters.ToDataSourceFilter(whereClause);
-                    orderBy.AppendLine("         </Where>");
+                    queryContent.AppendLine("         </Where>");
                 }
                 else if (!string.IsNullOrEmpty(this.dataSourceOwner.QueryString))
                 {
-                    orderBy.AppendLine("         <Where>");
+                    queryContent.AppendLine("         <Where>");
                     if (!string.IsNullOrEmpty(this.dataSourceOwner.CascadeFilter))
                     {
-                        orderBy.AppendLine("         <And>");
-                        orderBy.AppendLine(this.dataSourceOwner.CascadeFilter);
-                        orderBy.AppendLine(this.dataSourceOwner.QueryString);
-                        orderBy.AppendLine("         </And>");
+                        queryContent.AppendLine("         <And>");
+                        queryContent.AppendLine(this.dataSourceOwner.CascadeFilter);
+                        queryContent.AppendLine(this.dataSourceOwner.QueryString);
+                        queryContent.AppendLine("         </And>");
                     }
                     else
                     {
-                        orderBy.AppendLine(this.dataSourceOwner.QueryString);
+                        queryContent.AppendLine(this.dataSourceOwner.QueryString);
                     }
-                    orderBy.AppendLine("         </Where>");
+                    queryContent.AppendLine("         </Where>");
 
                 }
                 else if (!string.IsNullOrEmpty(this.dataSourceOwner.CascadeFilter))
                 {
-                    orderBy.AppendLine("         <Where>");
-                    orderBy.AppendLine(this.dataSourceOwner.CascadeFilter);
-                    orderBy.AppendLine("         </Where>");
+                    queryContent.AppendLine("         <Where>");
+                    queryContent.AppendLine(this.dataSourceOwner.CascadeFilter);
+                    queryContent.AppendLine("         </Where>");
                 }
 
                 if (!knownView)
-                    query.Query = orderBy.ToString();
+                    query.Query = queryContent.ToString();
 
                 if (this.dataSourceOwner.Fields.Count > 0)
                 {
