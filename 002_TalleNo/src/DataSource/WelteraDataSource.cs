@@ -36,8 +36,8 @@ namespace TalleNo.DataSource
         private string listId = string.Empty;
         private string webSiteUrl = string.Empty;
         private string viewName = string.Empty;
-        private string _QueryString = string.Empty;
-        private string _CascadeFilter = string.Empty;
+        private string queryString = string.Empty;
+        private string cascadeFilter = string.Empty;
         private FieldsCollection fields = new FieldsCollection();
 
         private string sortField1 = string.Empty;
@@ -96,14 +96,14 @@ namespace TalleNo.DataSource
         [Category("Sharepoint data"), DefaultValue("")]
         public string QueryString
         {
-            get { return _QueryString; }
-            set { _QueryString = value; OnParametersChanged(); }
+            get { return queryString; }
+            set { queryString = value; OnParametersChanged(); }
         }
         [Category("Sharepoint data"), DefaultValue("")]
         public string CascadeFilter
         {
-            get { return _CascadeFilter; }
-            set { _CascadeFilter = value; OnParametersChanged(); }
+            get { return cascadeFilter; }
+            set { cascadeFilter = value; OnParametersChanged(); }
         }
         /// <summary>
         /// Zero, one, or more fields that are identified in a query.
