@@ -125,10 +125,10 @@ namespace TalleNo.DataSource
         public void ToDataSourceFilter(StringBuilder sb)
         {
 
-            string clause = this.GetFieldValue();
+            string fieldValue = this.GetFieldValue();
 
             // An empty value writes nothing (WhereParameterCollection then writes no joiner).
-            if ((string.IsNullOrEmpty(clause)) == false)
+            if ((string.IsNullOrEmpty(fieldValue)) == false)
             {
 
 
@@ -169,7 +169,7 @@ namespace TalleNo.DataSource
                 }
 
                 // Single quotes are doubled so the value stays inside its quoted literal.
-                sb.Append(clause.Replace("'", "''"));
+                sb.Append(fieldValue.Replace("'", "''"));
 
                 if (this.OperatorType == OperatorType.Equal)
                 {
