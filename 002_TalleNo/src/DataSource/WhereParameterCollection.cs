@@ -72,14 +72,14 @@ namespace TalleNo.DataSource
         {
             // Recursion depth equals the list length, and each step runs IndexOf, so export time
             // grows with the square of the count.
-            WhereParameter pp = this.GetPrev(whereParam);
-            if (pp != null)
+            WhereParameter previous = this.GetPrev(whereParam);
+            if (previous != null)
             {
                 whereParam.StartCAMLOperator(sb);
-                this.ExportParam(sb, pp);
+                this.ExportParam(sb, previous);
             }
             whereParam.ToCAMLCode(sb);
-            if (pp != null)
+            if (previous != null)
             {
                 whereParam.EndCAMLOperator(sb);
             }
