@@ -128,7 +128,7 @@ namespace TalleNo.DataSource
             string fieldValue = this.GetFieldValue();
 
             // An empty value writes nothing (WhereParameterCollection then writes no joiner).
-            if ((string.IsNullOrEmpty(fieldValue)) == false)
+            if (string.IsNullOrEmpty(fieldValue) == false)
             {
 
 

@@ -85,7 +85,7 @@ namespace TalleNo.CONTROLTEMPLATES.TalleNo
 
                     // Index 1 of DisplayChoice means radio buttons and index 0 means drop-down;
                     // OnSaveChange uses the same mapping.
-                    if ( (WelteraChoice.EditFormat) == SPChoiceFormatType.RadioButtons)
+                    if (WelteraChoice.EditFormat == SPChoiceFormatType.RadioButtons)
                     {
                         this.DisplayChoice.SelectedIndex = 1;
                     }
