@@ -15,7 +15,6 @@ namespace TalleNo
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            string m = "WELTERA.ControlMsg";
             ctrl.Add(Literal1);
             ctrl.Add(Literal2);
             ctrl.Add(Literal4);
@@ -25,7 +24,7 @@ namespace TalleNo
             ctrl.Add(ActivationCodeSection);
             ctrl.Add(BuyNowButton);
 
-            Translate(m);
+            Translate("WELTERA.ControlMsg");
             try
             {
                 string type = Request.QueryString["licensetype"];
@@ -40,9 +39,9 @@ namespace TalleNo
             bool isLicensed = new Global().IsLicencedByUrl(getURL(), ProID, false);
             //获取站点激活码
             string siteID = Config.GetFullID(getURL(), ltype) + Config.GetFullID(getURL(), Config.LicenseType.FarmLicense);
-            HardwareIdLiteral.Text = (siteID).Replace("-", "");
+            HardwareIdLiteral.Text = siteID.Replace("-", "");
 
-            uint lcid = (this.Web != null ? (uint)this.Web.Language : 1033);
+            uint lcid = this.Web != null ? this.Web.Language : 1033;
 
             if (simpleSuccess is SuccessMessageControl)
                 (simpleSuccess as SuccessMessageControl).setMsg(new Localization().Trans("$resources:Activate_Success", "WELTERA.ControlMsg", lcid));
