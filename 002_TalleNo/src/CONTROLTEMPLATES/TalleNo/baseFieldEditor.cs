@@ -71,12 +71,12 @@ namespace TalleNo.CONTROLTEMPLATES.TalleNo
             }
             return d;
         }
-        protected String nullToEmpty(String Value) {
-            if (Value == null)
+        protected String nullToEmpty(String value) {
+            if (value == null)
             {
                 return "";
             }
-            return Value;
+            return value;
         }
     }
 }
