@@ -10,7 +10,7 @@ namespace TalleNo
     /// </summary>
     public class WelteraExtensions
     {
-        CalsaVio.Core.Localization lz = new CalsaVio.Core.Localization();
+        CalsaVio.Core.Localization localization = new CalsaVio.Core.Localization();
         uint lang = 1033;
 
         public WelteraExtensions(uint lcid)
@@ -67,7 +67,7 @@ namespace TalleNo
 
         public string DoTrans(string text, uint lcid)
         {
-            return lz.Trans(text, lcid);
+            return localization.Trans(text, lcid);
         }
 
         private bool LocalizedEqual(string mappingValue, string value)
