@@ -65,7 +65,6 @@ namespace TalleNo.DataSource
                 p.DataSource = this;
         }
 
-        // Interfaces
         [Category("Sharepoint data"), DefaultValue("")]
         public string ListId
         {
