@@ -41,10 +41,10 @@ namespace TalleNo
         public override void Validate()
         {
             // Checks run only in edit modes and only while no earlier check has failed.
-            if (((base.ControlMode != SPControlMode.Display) && base.IsValid))
+            if (base.ControlMode != SPControlMode.Display && base.IsValid)
             {
                 base.Validate();
-                if (((this.WelteraEdit != null) && base.Field.Required))
+                if (this.WelteraEdit != null && base.Field.Required)
                 {
                     // The select rule gets the field ToolTip; the field must implement
                     // IChoiceField or this cast throws.
@@ -52,7 +52,7 @@ namespace TalleNo
                 }
                 if (base.Field.Required)
                 {
-                    if (((this.Value == null) || (this.Value.ToString().Length == 0)))
+                    if (this.Value == null || this.Value.ToString().Length == 0)
                     {
                         base.ErrorMessage = SPResource.GetString("MissingRequiredField", new object[0]);
                         base.IsValid = false;
@@ -61,10 +61,10 @@ namespace TalleNo
                         return;
                     }
                 }
-                if (((base.List != null) && (base.List.BaseType == SPBaseType.DocumentLibrary)))
+                if (base.List != null && base.List.BaseType == SPBaseType.DocumentLibrary)
                 {
                     // In document libraries the value text may be at most 255 characters.
-                    if (((this.Value != null) && (this.Value.ToString().Length > 255L)))
+                    if (this.Value != null && this.Value.ToString().Length > 255)
                     {
                         base.ErrorMessage = SPResource.GetString("InputLengthGreaterThanMaxLength", new object[] { 255 });
                         base.IsValid = false;
@@ -79,7 +79,7 @@ namespace TalleNo
             get
             {
                 // An empty or null text falls back to the SharePoint resource string.
-                if (((this.m_fillInOptionText == null) || (this.m_fillInOptionText.Length == 0)))
+                if (this.m_fillInOptionText == null || this.m_fillInOptionText.Length == 0)
                 {
                     this.m_fillInOptionText = SPResource.GetString("ChoiceFieldFillInChoiceText", new object[0]);
                 }
@@ -97,7 +97,7 @@ namespace TalleNo
             {
                 // Built once on first use, and only after Field is set; until then this returns
                 // null.
-                if (((this.m_fillInTextBoxControl == null) && (base.Field != null)))
+                if (this.m_fillInTextBoxControl == null && base.Field != null)
                 {
                     this.m_fillInTextBoxControl = new ASPxTextBox();
                     this.m_fillInTextBoxControl.MaxLength = 255;
@@ -133,35 +133,35 @@ namespace TalleNo
         protected ListEditItemCollection GetWelteraChoices()
         {
             
-            SPFieldMultiChoice choice = (SPFieldMultiChoice)base.Field;
+            SPFieldMultiChoice field = (SPFieldMultiChoice)base.Field;
             ListEditItemCollection coll = new ListEditItemCollection();
             StringCollection mapping = null;
-            string mappings = choice.Mappings;
+            string mappings = field.Mappings;
             if (!string.IsNullOrEmpty(mappings))
             {
                 // Mapped values line up with the choices by index; choices past the end of the
                 // list use their translated text as the value.
-                mapping = welteraExt.GetMappedValue(mappings, choice.Choices);
+                mapping = welteraExt.GetMappedValue(mappings, field.Choices);
             }
-            string strv = "", atv="";
-            for (int i = 0; i < choice.Choices.Count; i++)
+            string text = "", value="";
+            for (int i = 0; i < field.Choices.Count; i++)
             {
-                strv = choice.Choices[i].ToString().Trim();
+                text = field.Choices[i].ToString().Trim();
                 // Blank choices are skipped, but i still advances, so mapping indexes keep
                 // matching the original choice positions.
-                if (!string.IsNullOrEmpty(strv))
+                if (!string.IsNullOrEmpty(text))
                 {
-                    strv = welteraExt.DoTrans(strv);
+                    text = welteraExt.DoTrans(text);
                     if (mapping != null && mapping.Count > i)
                     {
-                        atv = mapping[i];
+                        value = mapping[i];
                     }
                     else
                     {
-                        atv = strv;
+                        value = text;
                     }
                     // The shown text is HTML-encoded while the stored value is not.
-                    coll.Add(SPHttpUtility.HtmlEncode(strv), atv);
+                    coll.Add(SPHttpUtility.HtmlEncode(text), value);
                 }
             }
             return coll;
