@@ -87,22 +87,22 @@ namespace TalleNo
         internal void SetFieldAttribute(string attribute, string value)
         {
 
-            Type baseType = typeof(WelteraChoiceField);
+            Type type = typeof(WelteraChoiceField);
 
             // The base class keeps this method non-public, so it is reached by reflection; if the
             // lookup finds nothing, method is null and Invoke throws.
-            System.Reflection.MethodInfo method = baseType.GetMethod("SetFieldAttributeValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            System.Reflection.MethodInfo method = type.GetMethod("SetFieldAttributeValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             method.Invoke(this, new object[] { attribute, value });
         }
 
         internal string GetFieldAttribute(string attribute)
         {
 
-            Type baseType = typeof(WelteraChoiceField);
+            Type type = typeof(WelteraChoiceField);
 
             // The one-string-parameter signature is given explicitly so the lookup resolves to a
             // single overload rather than failing as ambiguous.
-            System.Reflection.MethodInfo method = baseType.GetMethod("GetFieldAttributeValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new Type[] { typeof(string) }, null);
+            System.Reflection.MethodInfo method = type.GetMethod("GetFieldAttributeValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new Type[] { typeof(string) }, null);
             object val = method.Invoke(this, new object[] { attribute });
 
             // A missing attribute comes back as an empty string, never null, so callers can call
@@ -230,13 +230,13 @@ namespace TalleNo
                 this.Choices.Clear();
                 // Splitting on '\n' with Trim also removes a trailing '\r', so both CRLF and LF
                 // input work; blank lines are dropped and never become choices.
-                string[] strArrays = value.Split(new char[] { '\n' });
-                for (int i = 0; i < (int)strArrays.Length; i++)
+                string[] lines = value.Split(new char[] { '\n' });
+                for (int i = 0; i < lines.Length; i++)
                 {
-                    strArrays[i] = strArrays[i].Trim();
-                    if (!string.IsNullOrEmpty(strArrays[i]))
+                    lines[i] = lines[i].Trim();
+                    if (!string.IsNullOrEmpty(lines[i]))
                     {
-                        this.Choices.Add(strArrays[i]);
+                        this.Choices.Add(lines[i]);
                     }
                 }
 
@@ -253,12 +253,12 @@ namespace TalleNo
         {
             get
             {
-                StringCollection Choices = this.Choices;
-                string[] q = new string[this.Choices.Count];
+                StringCollection choices = this.Choices;
+                string[] result = new string[this.Choices.Count];
 
-                Choices.CopyTo(q, 0);
+                choices.CopyTo(result, 0);
 
-                return q;
+                return result;
             }
             set
             {
@@ -284,10 +284,10 @@ namespace TalleNo
                     return _ToolTip;
                 }
 
-                // When the stored property is missing, choices is null and reads as an empty string.
-                object choices = this.GetCustomProperty(this.propertyNames[0]);
+                // When the stored property is missing, value is null and reads as an empty string.
+                object value = this.GetCustomProperty(this.propertyNames[0]);
 
-                _ToolTip = Convert.ToString(choices);
+                _ToolTip = Convert.ToString(value);
                 return _ToolTip;
             }
             set
