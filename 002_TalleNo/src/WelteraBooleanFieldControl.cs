@@ -38,7 +38,7 @@ namespace TalleNo
                 }
                 else
                 {
-                   string fce = "";
+                   string columnScript = "";
                     this.WelteraEdit = new DevExpress.Web.ASPxEditors.ASPxCheckBox();
                     base.CreateChildControls();
                     // The controls made by the base are removed so that only the DevExpress
@@ -63,13 +63,13 @@ namespace TalleNo
                             // For each listed column the script shows its form row when checked
                             // and hides it when unchecked; the title is put into the script
                             // encoded, its apostrophes escaped for the selector too.
-                            fce += string.Format(@" $(""textarea[title='{2}']"").val(navigator.{1}); if(s.GetChecked()) {{showColumn(""{0}""); }} else {{ hideColumn(""{0}"");  }}", SPHttpUtility.EcmaScriptStringLiteralEncode(cols[i].Trim()), "col" + i, SPHttpUtility.EcmaScriptStringLiteralEncode(cols[i].Trim().Replace("'", "\\'")));
+                            columnScript += string.Format(@" $(""textarea[title='{2}']"").val(navigator.{1}); if(s.GetChecked()) {{showColumn(""{0}""); }} else {{ hideColumn(""{0}"");  }}", SPHttpUtility.EcmaScriptStringLiteralEncode(cols[i].Trim()), "col" + i, SPHttpUtility.EcmaScriptStringLiteralEncode(cols[i].Trim().Replace("'", "\\'")));
                         }
                         // Rows are matched by label text equal to the column title, with child
                         // elements removed, so a title that only starts with the name does not
                         // match.
-                        fce += @" function hideColumn(c) {  $("".ms-formlabel h3 nobr"").filter(function() {    var thisText = $.trim($(this).clone().children().remove().end().text());    return thisText.indexOf(c) === 0 && thisText.length === c.length;  }).closest(""tr"").hide(); }  function showColumn(c) {  $("".ms-formlabel h3 nobr"").filter(function() {    var thisText = $.trim($(this).clone().children().remove().end().text());    return thisText.indexOf(c) === 0 && thisText.length === c.length;  }).closest(""tr"").show(); }";
-                        WelteraCtrl.ClientSideEvents.CheckedChanged = String.Format("function(s,e) {{ {0} }}", fce);
+                        columnScript += @" function hideColumn(c) {  $("".ms-formlabel h3 nobr"").filter(function() {    var thisText = $.trim($(this).clone().children().remove().end().text());    return thisText.indexOf(c) === 0 && thisText.length === c.length;  }).closest(""tr"").hide(); }  function showColumn(c) {  $("".ms-formlabel h3 nobr"").filter(function() {    var thisText = $.trim($(this).clone().children().remove().end().text());    return thisText.indexOf(c) === 0 && thisText.length === c.length;  }).closest(""tr"").show(); }";
+                        WelteraCtrl.ClientSideEvents.CheckedChanged = String.Format("function(s,e) {{ {0} }}", columnScript);
                     }
 
                     this.Controls.Add(WelteraEdit);
@@ -105,12 +105,12 @@ namespace TalleNo
             base.OnPreRender(e);
             if (this.WelteraEdit != null)
             {
-                string fce = "";
+                string columnScript = "";
                 // Text is empty here when FieldHide was empty, or in display mode, in which case
                 // only the title script is written.
                 if (!string.IsNullOrEmpty(this.WelteraCtrl.Text))
                 {
-                    fce = @"$(document).ready(function() {";
+                    columnScript = @"$(document).ready(function() {";
                     string[] cols = this.WelteraCtrl.Text.Split(';');
                     this.WelteraCtrl.Text = "";
                     for (int i = 0; i < cols.Length; i++)
@@ -118,12 +118,12 @@ namespace TalleNo
                         // On page load each listed row is shown when the checkbox is checked and
                         // hidden otherwise; its textarea's value is kept in navigator.colN, which
                         // a toggle puts back.
-                        fce += string.Format(@" navigator.{1} = $(""textarea[title='{2}']"").val(); {3}(""{0}""); ", SPHttpUtility.EcmaScriptStringLiteralEncode(cols[i].Trim()), "col" + i, SPHttpUtility.EcmaScriptStringLiteralEncode(cols[i].Trim().Replace("'", "\\'")), this.WelteraCtrl.Checked ? "showColumn" : "hideColumn");
+                        columnScript += string.Format(@" navigator.{1} = $(""textarea[title='{2}']"").val(); {3}(""{0}""); ", SPHttpUtility.EcmaScriptStringLiteralEncode(cols[i].Trim()), "col" + i, SPHttpUtility.EcmaScriptStringLiteralEncode(cols[i].Trim().Replace("'", "\\'")), this.WelteraCtrl.Checked ? "showColumn" : "hideColumn");
                     }
-                    fce += @"}); function hideColumn(c) {  $("".ms-formlabel h3 nobr"").filter(function() {    var thisText = $.trim($(this).clone().children().remove().end().text());    return thisText.indexOf(c) === 0 && thisText.length === c.length;  }).closest(""tr"").hide(); }  function showColumn(c) {  $("".ms-formlabel h3 nobr"").filter(function() {    var thisText = $.trim($(this).clone().children().remove().end().text());    return thisText.indexOf(c) === 0 && thisText.length === c.length;  }).closest(""tr"").show(); }";
+                    columnScript += @"}); function hideColumn(c) {  $("".ms-formlabel h3 nobr"").filter(function() {    var thisText = $.trim($(this).clone().children().remove().end().text());    return thisText.indexOf(c) === 0 && thisText.length === c.length;  }).closest(""tr"").hide(); }  function showColumn(c) {  $("".ms-formlabel h3 nobr"").filter(function() {    var thisText = $.trim($(this).clone().children().remove().end().text());    return thisText.indexOf(c) === 0 && thisText.length === c.length;  }).closest(""tr"").show(); }";
                 }
                 string clientScript = "<script type=\"text/javascript\">document.getElementById('";
-                clientScript = clientScript + this.WelteraEdit.ClientID + "').title='" + SPHttpUtility.EcmaScriptStringLiteralEncode(base.Field.Title) + "'; "+ fce + "</script>";
+                clientScript = clientScript + this.WelteraEdit.ClientID + "').title='" + SPHttpUtility.EcmaScriptStringLiteralEncode(base.Field.Title) + "'; "+ columnScript + "</script>";
                 // The key includes the ClientID so that each checkbox on a page registers its own
                 // script only once.
                 if (!this.Page.ClientScript.IsStartupScriptRegistered("CheckboxTitle" + this.WelteraEdit.ClientID))
@@ -185,7 +185,7 @@ namespace TalleNo
                 if (value != null)
                 {
                     this.EnsureChildControls();
-                    if ((value is bool))
+                    if (value is bool)
                     {
                         ((DevExpress.Web.ASPxEditors.ASPxCheckBox)this.WelteraEdit).Checked = (bool)value;
                     }
