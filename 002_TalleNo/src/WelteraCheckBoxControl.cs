@@ -28,7 +28,7 @@ namespace TalleNo
     {
         private bool m_hasValueSet;
         private object m_value;
-        private ASPxCheckBox box2;
+        private ASPxCheckBox m_fillInCheckBox;
 
         [SharePointPermission(SecurityAction.Demand, ObjectModel = true)]
         protected override void CreateChildControls()
@@ -74,16 +74,16 @@ namespace TalleNo
                         if (field.FillInChoice)
                         {
                             string fillinText = this.FillInOptionText;
-                            box2 = new ASPxCheckBox
+                            m_fillInCheckBox = new ASPxCheckBox
                             {
                                 Text = Microsoft.SharePoint.Utilities.SPHttpUtility.HtmlEncode(fillinText),
                                 ToolTip = fillinText,
                                 TabIndex = this.TabIndex,
                                 CssClass = "ms-RadioText"
                             };
-                            this.Controls.Add(box2);
+                            this.Controls.Add(m_fillInCheckBox);
                             // The fill-in checkbox and text box are added only when FillInChoice
-                            // is set, so box2 stays null otherwise and every use of it checks
+                            // is set, so the checkbox stays null otherwise and every use of it checks
                             // FillInChoice first.
                             this.Controls.Add(this.FillInTextBoxControl);
                         }
@@ -144,19 +144,19 @@ namespace TalleNo
                     output.RenderBeginTag(HtmlTextWriterTag.Tr);
                     output.RenderBeginTag(HtmlTextWriterTag.Td);
                     // AddAttribute applies to the next tag written, so this onclick lands on
-                    // box2's markup; the IDs are script-string encoded because they sit inside
+                    // the fill-in checkbox's markup; the IDs are script-string encoded because they sit inside
                     // quoted JavaScript.
-                    output.AddAttribute("onclick", "ChangeFillinTextTabindex('" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.FillInTextBoxControl.ClientID) + "','" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.box2.ClientID) + "')", false);
-                    box2.RenderControl(output);
+                    output.AddAttribute("onclick", "ChangeFillinTextTabindex('" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.FillInTextBoxControl.ClientID) + "','" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.m_fillInCheckBox.ClientID) + "')", false);
+                    m_fillInCheckBox.RenderControl(output);
                     output.RenderEndTag();
                     output.RenderEndTag();
                     output.RenderBeginTag(HtmlTextWriterTag.Tr);
                     output.RenderBeginTag(HtmlTextWriterTag.Td);
                     output.Write("&#160;&#160;&#160;");
-                    string str = "SetChoiceOption('" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.box2.ClientID) + "')";
-                    // Clicking or focusing the text box calls SetChoiceOption with box2's ID.
-                    output.AddAttribute("onclick", str, false);
-                    output.AddAttribute("onfocus", str, false);
+                    string setChoiceOption = "SetChoiceOption('" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.m_fillInCheckBox.ClientID) + "')";
+                    // Clicking or focusing the text box calls SetChoiceOption with the fill-in checkbox's ID.
+                    output.AddAttribute("onclick", setChoiceOption, false);
+                    output.AddAttribute("onfocus", setChoiceOption, false);
                     this.FillInTextBoxControl.RenderControl(output);
                     output.RenderEndTag();
                     output.RenderEndTag();
@@ -173,23 +173,23 @@ namespace TalleNo
         /// </summary>
         protected override void SetFieldControlValue(object value)
         {
-            if ((this.m_value != value) || !this.m_hasValueSet)
+            if (this.m_value != value || !this.m_hasValueSet)
             {
                 this.m_value = value;
                 this.m_hasValueSet = true;
                 SPFieldMultiChoice field = this.Field as SPFieldMultiChoice;
                 if (field != null)
                 {
-                    SPFieldMultiChoiceValue value2;
+                    SPFieldMultiChoiceValue choiceValue;
                     // ItemFieldValue may be null (nothing selected), a delimited string, or an
                     // SPFieldMultiChoiceValue; any other type throws.
                     if (this.ItemFieldValue == null)
                     {
-                        value2 = new SPFieldMultiChoiceValue();
+                        choiceValue = new SPFieldMultiChoiceValue();
                     }
                     else if (this.ItemFieldValue is string)
                     {
-                        value2 = new SPFieldMultiChoiceValue((string)this.ItemFieldValue);
+                        choiceValue = new SPFieldMultiChoiceValue((string)this.ItemFieldValue);
                     }
                     else
                     {
@@ -197,19 +197,19 @@ namespace TalleNo
                         {
                             throw new ArgumentException();
                         }
-                        value2 = (SPFieldMultiChoiceValue)this.ItemFieldValue;
+                        choiceValue = (SPFieldMultiChoiceValue)this.ItemFieldValue;
                     }
                     // Copies the stored values into a list so matched ones can be removed; what
                     // remains are values not among the choices.
                     ArrayList list = new ArrayList();
                     int index = 0;
-                    while (index < value2.Count)
+                    while (index < choiceValue.Count)
                     {
-                        list.Add(value2[index]);
+                        list.Add(choiceValue[index]);
                         index++;
                     }
                     index = 0;
-                    while (index < (this.NumberOfChoices))
+                    while (index < this.NumberOfChoices)
                     {
                         string strChoice = field.Choices[index];
                         // A match removes the value from the list while the loop continues with
@@ -244,7 +244,7 @@ namespace TalleNo
                                 builder.Append(list[index]);
                                 index++;
                             }
-                            this.box2.Checked = true;
+                            this.m_fillInCheckBox.Checked = true;
                             // Gives the text box tab index 0 when it holds a stored value.
                             this.FillInTextBoxControl.TabIndex = 0;
                             this.FillInTextBoxControl.Text = builder.ToString();
@@ -269,23 +269,23 @@ namespace TalleNo
                 {
                     return null;
                 }
-                SPFieldMultiChoiceValue value2 = new SPFieldMultiChoiceValue();
-                for (int i = 0; i < (this.NumberOfChoices); i++)
+                SPFieldMultiChoiceValue choiceValue = new SPFieldMultiChoiceValue();
+                for (int i = 0; i < this.NumberOfChoices; i++)
                 {
                     if (this.WelteraCtrl.Items[i].Selected)
                     {
                         // Item text is HTML-decoded before storing, so the stored value is the
                         // plain choice text.
-                        value2.Add(SPHttpUtility.HtmlDecode(this.WelteraCtrl.Items[i].Text));
+                        choiceValue.Add(SPHttpUtility.HtmlDecode(this.WelteraCtrl.Items[i].Text));
                     }
                 }
-                if (field.FillInChoice && this.box2.Checked)
+                if (field.FillInChoice && this.m_fillInCheckBox.Checked)
                 {
                     // The fill-in text is trimmed and added after the listed choices, even when
                     // empty.
-                    value2.Add(this.FillInTextBoxControl.Text.Trim());
+                    choiceValue.Add(this.FillInTextBoxControl.Text.Trim());
                 }
-                return value2;
+                return choiceValue;
             }
             set
             {
