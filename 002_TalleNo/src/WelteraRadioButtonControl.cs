@@ -27,7 +27,7 @@ namespace TalleNo
     {
         private bool m_hasValueSet;
         private object m_value;
-        private ASPxRadioButton RadioButton2;
+        private ASPxRadioButton m_fillInButton;
        
 
         [SharePointPermission(SecurityAction.Demand, ObjectModel=true)]
@@ -69,14 +69,14 @@ namespace TalleNo
                         if (field.FillInChoice)
                         {
                             string fillinText = this.FillInOptionText;
-                            RadioButton2 = new ASPxRadioButton
+                            m_fillInButton = new ASPxRadioButton
                             {
                                 Text = Microsoft.SharePoint.Utilities.SPHttpUtility.HtmlEncode(fillinText),
                                 ToolTip = fillinText,
                                 CssClass = "ms-RadioText",
                                 GroupName = "RadioButtons"
                             };
-                            this.Controls.Add(RadioButton2);
+                            this.Controls.Add(m_fillInButton);
                             this.Controls.Add(this.FillInTextBoxControl);
                         }
                         // Marks the stored value only after the items exist.
@@ -127,7 +127,7 @@ namespace TalleNo
                     // This onclick attaches to the fill-in radio button and moves focus to the
                     // text box.
                     output.AddAttribute("onclick", "SetFocusOnControl('" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.FillInTextBoxControl.ClientID) + "')", false);
-                    RadioButton2.RenderControl(output);
+                    m_fillInButton.RenderControl(output);
                     output.RenderEndTag();
                     output.RenderEndTag();
                     output.RenderBeginTag(HtmlTextWriterTag.Tr);
@@ -135,10 +135,10 @@ namespace TalleNo
                     output.Write("&#160;&#160;&#160;");
                     // Clicking, typing or pasting in the text box calls SetChoiceOption with the
                     // fill-in radio button's ID.
-                    string str = "SetChoiceOption('" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.RadioButton2.ClientID) + "')";
-                    output.AddAttribute("onclick", str, false);
-                    output.AddAttribute("onkeypress", str, false);
-                    output.AddAttribute("onpaste", str, false);
+                    string setChoiceOption = "SetChoiceOption('" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.m_fillInButton.ClientID) + "')";
+                    output.AddAttribute("onclick", setChoiceOption, false);
+                    output.AddAttribute("onkeypress", setChoiceOption, false);
+                    output.AddAttribute("onpaste", setChoiceOption, false);
                     this.FillInTextBoxControl.RenderControl(output);
                     output.RenderEndTag();
                     output.RenderEndTag();
@@ -153,32 +153,32 @@ namespace TalleNo
         /// </summary>
         protected override void SetFieldControlValue(object value)
         {
-            if ((this.m_value != value) || !this.m_hasValueSet)
+            if (this.m_value != value || !this.m_hasValueSet)
             {
                 this.m_value = value;
                 this.m_hasValueSet = true;
-                bool flag = true;
+                bool noMatch = true;
                 WelteraChoiceField field = (WelteraChoiceField)this.Field;
                 if (field != null)
                 {
                     this.WelteraCtrl.SelectedIndex = -1;
-                    if (RadioButton2 != null) RadioButton2.Checked = false;
-                    for (int i = 0; i < (this.NumberOfChoices); i++)
+                    if (m_fillInButton != null) m_fillInButton.Checked = false;
+                    for (int i = 0; i < this.NumberOfChoices; i++)
                     {
                         string strChoice = field.Choices[i];
                         // Every choice equal to the value's string is selected; no match leaves
-                        // flag true.
+                        // noMatch true.
                         if (strChoice == ((string)value))
                         {
                             this.WelteraCtrl.Items[i].Selected = true;
-                            flag = false;
+                            noMatch = false;
                         }
                     }
                     // A value matching no choice, null included, checks the fill-in button and
                     // puts the value in the text box.
-                    if (field.FillInChoice && flag)
+                    if (field.FillInChoice && noMatch)
                     {
-                        RadioButton2.Checked = true;
+                        m_fillInButton.Checked = true;
                         this.FillInTextBoxControl.Text = (string)value;
                     }
                 }
@@ -196,7 +196,7 @@ namespace TalleNo
             if (field != null)
             {
                 // The fill-in choice takes precedence over list items and uses FillinChoiceJumpTo.
-                if (field.FillInChoice && this.RadioButton2.Checked)
+                if (field.FillInChoice && this.m_fillInButton.Checked)
                 {
                     if (field.FillinChoiceJumpTo != null)
                     {
@@ -206,7 +206,7 @@ namespace TalleNo
                 else
                 {
                     int i = 0;
-                    while (i < (this.NumberOfChoices))
+                    while (i < this.NumberOfChoices)
                     {
                         if (this.WelteraCtrl.Items[i].Selected)
                         {
@@ -237,7 +237,7 @@ namespace TalleNo
                 // The first selected list item wins, HTML-decoded; the fill-in text is read only
                 // when no list item is selected.
                 int i = 0;
-                while (i < (this.NumberOfChoices))
+                while (i < this.NumberOfChoices)
                 {
                     if (this.WelteraCtrl.Items[i].Selected)
                     {
@@ -246,7 +246,7 @@ namespace TalleNo
                     i++;
                 }
                 WelteraChoiceField field = (WelteraChoiceField)this.Field;
-                if ((field != null) && (field.FillInChoice && this.RadioButton2.Checked))
+                if (field != null && field.FillInChoice && this.m_fillInButton.Checked)
                 {
                     return this.FillInTextBoxControl.Text.Trim();
                 }
