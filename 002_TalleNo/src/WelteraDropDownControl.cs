@@ -25,13 +25,13 @@ namespace TalleNo
         /// <summary>
         /// -1 is the combo box index for no selection.
         /// </summary>
-        private const int defSeleted = -1;  // defSeleted
+        private const int NoSelection = -1;
 
-        private ASPxRadioButton m_radioButton1;
+        private ASPxRadioButton m_dropDownButton;
 
-        private ASPxRadioButton m_radioButton2;
+        private ASPxRadioButton m_fillInButton;
 
-        private HtmlGenericControl m_radioButtonLabel1;
+        private HtmlGenericControl m_dropDownButtonLabel;
 
         private bool m_bHasBlankChoice;
 
@@ -88,25 +88,25 @@ namespace TalleNo
                 //
                 if (welteraField.FillInChoice)
                 {
-                    this.m_radioButton1 = new ASPxRadioButton();
-                    this.m_radioButton1.ID = "DropDownButton";
-                    this.m_radioButton1.GroupName = "FillInButton";
-                    this.m_radioButton1.ToolTip = SPHttpUtility.NoEncode(welteraField.Title + ": " + SPResource.GetString("DropDownChoiceButtonToolTip", new object[0]));
-                    this.Controls.Add(this.m_radioButton1);
-                    this.m_radioButtonLabel1 = new HtmlGenericControl("label");
-                    this.m_radioButtonLabel1.Attributes["class"] = "ms-hidden";
+                    this.m_dropDownButton = new ASPxRadioButton();
+                    this.m_dropDownButton.ID = "DropDownButton";
+                    this.m_dropDownButton.GroupName = "FillInButton";
+                    this.m_dropDownButton.ToolTip = SPHttpUtility.NoEncode(welteraField.Title + ": " + SPResource.GetString("DropDownChoiceButtonToolTip", new object[0]));
+                    this.Controls.Add(this.m_dropDownButton);
+                    this.m_dropDownButtonLabel = new HtmlGenericControl("label");
+                    this.m_dropDownButtonLabel.Attributes["class"] = "ms-hidden";
                     // The label's for attribute must use the radio button's client id, so the
                     // button is created before the label.
-                    this.m_radioButtonLabel1.Attributes["for"] = this.m_radioButton1.ClientID;
-                    this.m_radioButtonLabel1.InnerHtml = SPHttpUtility.HtmlEncode(welteraField.Title + ": " + SPResource.GetString("DropDownChoiceButtonToolTip", new object[0]));
-                    this.Controls.Add(m_radioButtonLabel1);
-                    this.m_radioButton2 = new ASPxRadioButton();
-                    this.m_radioButton2.ID = "FillInButton";
-                    this.m_radioButton2.Text = SPHttpUtility.HtmlEncode(this.FillInOptionText);
-                    this.m_radioButton2.ToolTip = SPHttpUtility.NoEncode(welteraField.Title + ": " + this.FillInOptionText);
-                    this.m_radioButton2.CssClass = "ms-RadioText";
-                    this.m_radioButton2.GroupName = "FillInButton";
-                    this.Controls.Add(this.m_radioButton2);
+                    this.m_dropDownButtonLabel.Attributes["for"] = this.m_dropDownButton.ClientID;
+                    this.m_dropDownButtonLabel.InnerHtml = SPHttpUtility.HtmlEncode(welteraField.Title + ": " + SPResource.GetString("DropDownChoiceButtonToolTip", new object[0]));
+                    this.Controls.Add(m_dropDownButtonLabel);
+                    this.m_fillInButton = new ASPxRadioButton();
+                    this.m_fillInButton.ID = "FillInButton";
+                    this.m_fillInButton.Text = SPHttpUtility.HtmlEncode(this.FillInOptionText);
+                    this.m_fillInButton.ToolTip = SPHttpUtility.NoEncode(welteraField.Title + ": " + this.FillInOptionText);
+                    this.m_fillInButton.CssClass = "ms-RadioText";
+                    this.m_fillInButton.GroupName = "FillInButton";
+                    this.Controls.Add(this.m_fillInButton);
                     this.Controls.Add(base.FillInTextBoxControl);
                 }
                 //
@@ -114,10 +114,10 @@ namespace TalleNo
                 //
                 if (null == this.Page || !this.Page.IsPostBack)
                 {
-                    this.WelteraCtrl.SelectedIndex = defSeleted;  //-1
+                    this.WelteraCtrl.SelectedIndex = NoSelection;
                     if (welteraField.FillInChoice)
                     {
-                        this.m_radioButton1.Checked = true;
+                        this.m_dropDownButton.Checked = true;
                     }
                 }
             }
@@ -131,7 +131,7 @@ namespace TalleNo
             // field's choices when the combo box is filled.
             if (this.Field is WelteraChoiceField && this.Web != null)
             {
-                WelteraChoiceField fld = (WelteraChoiceField)(this.Field);
+                WelteraChoiceField fld = (WelteraChoiceField)this.Field;
 
                 // Only the exact lowercase values "list" and "workflow" import anything; any other
                 // value adds nothing.
@@ -188,11 +188,11 @@ namespace TalleNo
                     output.RenderBeginTag(HtmlTextWriterTag.Table);
                     output.RenderBeginTag(HtmlTextWriterTag.Tr);
                     output.RenderBeginTag(HtmlTextWriterTag.Td);
-                    this.m_radioButton1.RenderControl(output);
-                    m_radioButtonLabel1.RenderControl(output);
+                    this.m_dropDownButton.RenderControl(output);
+                    m_dropDownButtonLabel.RenderControl(output);
                     // The attribute is queued on the writer, so it lands on the first tag the
                     // combo box renders and selects the first radio button when clicked.
-                    output.AddAttribute("onclick", "SetChoiceOption('" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.m_radioButton1.ClientID) + "')", false);
+                    output.AddAttribute("onclick", "SetChoiceOption('" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.m_dropDownButton.ClientID) + "')", false);
                     this.WelteraCtrl.RenderControl(output);
                     output.RenderEndTag();
                     output.RenderEndTag();
@@ -200,7 +200,7 @@ namespace TalleNo
                     output.RenderBeginTag(HtmlTextWriterTag.Td);
                     // This queued onclick is applied to the outer tag of the fill-in radio button.
                     output.AddAttribute("onclick", "SetFocusOnControl('" + SPHttpUtility.EcmaScriptStringLiteralEncode(base.FillInTextBoxControl.ClientID) + "')", false);
-                    this.m_radioButton2.RenderControl(output);
+                    this.m_fillInButton.RenderControl(output);
                     output.RenderEndTag();
                     output.RenderEndTag();
                     output.RenderBeginTag(HtmlTextWriterTag.Tr);
@@ -208,7 +208,7 @@ namespace TalleNo
                     // Three non-breaking spaces indent the fill-in text box under its radio
                     // button.
                     output.Write("&#160;&#160;&#160;");
-                    string setChoiceOption = "SetChoiceOption('" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.m_radioButton2.ClientID) + "')";
+                    string setChoiceOption = "SetChoiceOption('" + SPHttpUtility.EcmaScriptStringLiteralEncode(this.m_fillInButton.ClientID) + "')";
                     output.AddAttribute("onclick", setChoiceOption, false);
                     // Both clicking and focusing the text box select the fill-in radio button.
                     output.AddAttribute("onfocus", setChoiceOption, false);
@@ -260,12 +260,12 @@ namespace TalleNo
                 {
                     // Both radio branches are checked separately; in a group only one is normally
                     // checked.
-                    if (this.m_radioButton1.Checked)
+                    if (this.m_dropDownButton.Checked)
                     {
                         this.SetFirstFieldForDropDown(welteraField);
                     }
 
-                    if (this.m_radioButton2.Checked && welteraField.FillinChoiceJumpTo!=null)
+                    if (this.m_fillInButton.Checked && welteraField.FillinChoiceJumpTo!=null)
                     {
                         ContextNextFieldName = welteraField.FillinChoiceJumpTo;
                     }
@@ -303,7 +303,7 @@ namespace TalleNo
                     return null;
                 }
 
-                if (this.m_radioButton1.Checked)
+                if (this.m_dropDownButton.Checked)
                 {
                     if (WelteraCtrl.SelectedIndex >= 0)
                     {
@@ -313,7 +313,7 @@ namespace TalleNo
                 }
 
                 // Neither radio checked means no value.
-                if (!this.m_radioButton2.Checked)
+                if (!this.m_fillInButton.Checked)
                 {
                     return null;
                 }
@@ -334,25 +334,25 @@ namespace TalleNo
                     {
                         if (value == null)
                         {
-                            WelteraCtrl.SelectedIndex = -1;
+                            WelteraCtrl.SelectedIndex = NoSelection;
                             if (welteraField.FillInChoice)
                             {
-                                this.m_radioButton1.Checked = true;
+                                this.m_dropDownButton.Checked = true;
                             }
                             return;
                         }
 
-                        string str = value.ToString();
+                        string text = value.ToString();
                         // Matching is exact and case-sensitive against the field's choices; the
                         // combo box index is assumed to line up with the choice index.
                         for (int i = 0; i < base.NumberOfChoices; i++)
                         {
-                            if (str == welteraField.Choices[i])
+                            if (text == welteraField.Choices[i])
                             {
                                 WelteraCtrl.SelectedIndex = i;
                                 if (welteraField.FillInChoice)
                                 {
-                                    this.m_radioButton1.Checked = true;
+                                    this.m_dropDownButton.Checked = true;
                                 }
                                 return;
                             }
@@ -361,11 +361,11 @@ namespace TalleNo
                         // otherwise clears the selection.
                         if (welteraField.FillInChoice)
                         {
-                            this.FillInTextBoxControl.Text = str;
-                            this.m_radioButton2.Checked = true;
+                            this.FillInTextBoxControl.Text = text;
+                            this.m_fillInButton.Checked = true;
                             return;
                         }
-                        WelteraCtrl.SelectedIndex = -1;
+                        WelteraCtrl.SelectedIndex = NoSelection;
                     }
                 }
 
