@@ -141,61 +141,61 @@ namespace TalleNo
             }
             int hour = 0;
             int minute = 0;
-            bool flag = true;
+            bool useCurrentTime = true;
             SPFieldDateTime field = (SPFieldDateTime)base.Field;
-            SPCalendarType gregorian = SPCalendarType.None;
+            SPCalendarType calendarType = SPCalendarType.None;
             // The field's calendar type wins; otherwise the site's regional calendar is used.
             if (field.CalendarType != SPCalendarType.None)
             {
-                gregorian = field.CalendarType;
+                calendarType = field.CalendarType;
             }
             else
             {
-                gregorian = (SPCalendarType)base.ItemContext.RegionalSettings.CalendarType;
+                calendarType = (SPCalendarType)base.ItemContext.RegionalSettings.CalendarType;
             }
             SPTimeZone timeZone = base.ItemContext.RegionalSettings.TimeZone;
             DateTime utcNow = DateTime.UtcNow;
-            DateTime time2 = timeZone.UTCToLocalTime(utcNow);
+            DateTime localNow = timeZone.UTCToLocalTime(utcNow);
             // The span is the current local-minus-UTC offset of the site time zone, passed in text
             // form to DateOptions.
-            TimeSpan span = time2.Subtract(utcNow);
-            DateOptions options = new DateOptions(base.ItemContext.RegionalSettings.LocaleId.ToString(CultureInfo.InvariantCulture), gregorian, null, base.ItemContext.RegionalSettings.FirstDayOfWeek.ToString(CultureInfo.InvariantCulture), base.ItemContext.RegionalSettings.AdjustHijriDays.ToString(CultureInfo.InvariantCulture), span.ToString(), datePart);
+            TimeSpan span = localNow.Subtract(utcNow);
+            DateOptions options = new DateOptions(base.ItemContext.RegionalSettings.LocaleId.ToString(CultureInfo.InvariantCulture), calendarType, null, base.ItemContext.RegionalSettings.FirstDayOfWeek.ToString(CultureInfo.InvariantCulture), base.ItemContext.RegionalSettings.AdjustHijriDays.ToString(CultureInfo.InvariantCulture), span.ToString(), datePart);
             if (string.IsNullOrEmpty(timePart))
             {
-                hour = time2.Hour;
-                minute = time2.Minute;
+                hour = localNow.Hour;
+                minute = localNow.Minute;
             }
             else
             {
                 // Splitting with a capturing group keeps the colon as its own element, so for
                 // "14:30" the elements are "14", ":", "30" and the minute is element 2.
-                string[] strArray = new System.Text.RegularExpressions.Regex("(:)").Split(timePart);
-                hour = int.Parse(strArray[0], CultureInfo.InvariantCulture);
-                minute = int.Parse(strArray[2], CultureInfo.InvariantCulture);
-                flag = false;
+                string[] timeParts = new System.Text.RegularExpressions.Regex("(:)").Split(timePart);
+                hour = int.Parse(timeParts[0], CultureInfo.InvariantCulture);
+                minute = int.Parse(timeParts[2], CultureInfo.InvariantCulture);
+                useCurrentTime = false;
                 // An hour outside 0..23 or a minute outside 0..59 falls back to the current local
-                // time and sets flag.
-                if ((hour < 0) || (hour > 0x17))
+                // time and sets useCurrentTime.
+                if ((hour < 0) || (hour > 23))
                 {
-                    hour = time2.Hour;
-                    minute = time2.Minute;
-                    flag = true;
+                    hour = localNow.Hour;
+                    minute = localNow.Minute;
+                    useCurrentTime = true;
                 }
-                if ((minute < 0) || (minute > 0x3b))
+                if ((minute < 0) || (minute > 59))
                 {
-                    hour = time2.Hour;
-                    minute = time2.Minute;
-                    flag = true;
+                    hour = localNow.Hour;
+                    minute = localNow.Minute;
+                    useCurrentTime = true;
                 }
             }
             SimpleDate selectedDate = options.SelectedDate;
             // Dates from a non-Gregorian calendar are converted through the Julian day number; an
             // invalid date returns defaultDate.
-            if (gregorian != SPCalendarType.Gregorian)
+            if (calendarType != SPCalendarType.Gregorian)
             {
                 try
                 {
-                    int dayNumber = SPIntlCal.LocalToJulianDay(gregorian, ref selectedDate, (int)base.ItemContext.RegionalSettings.AdjustHijriDays);
+                    int dayNumber = SPIntlCal.LocalToJulianDay(calendarType, ref selectedDate, base.ItemContext.RegionalSettings.AdjustHijriDays);
                     SPIntlCal.JulianDayToLocal(SPCalendarType.Gregorian, dayNumber, ref selectedDate);
                 }
                 catch (ArgumentException)
@@ -203,15 +203,15 @@ namespace TalleNo
                     return defaultDate;
                 }
             }
-            DateTime time4 = new DateTime(selectedDate.Year, selectedDate.Month, selectedDate.Day, hour, minute, 0);
-            time4 = timeZone.LocalTimeToUTC(time4);
+            DateTime result = new DateTime(selectedDate.Year, selectedDate.Month, selectedDate.Day, hour, minute, 0);
+            result = timeZone.LocalTimeToUTC(result);
             // When the time was not given explicitly, the result is rounded to the next whole
             // hour, e.g. 10:37 becomes 11:00.
-            if (flag)
+            if (useCurrentTime)
             {
-                time4 = time4.AddHours(1.0);
+                result = result.AddHours(1.0);
             }
-            return new DateTime(time4.Year, time4.Month, time4.Day, time4.Hour, flag ? 0 : time4.Minute, 0);
+            return new DateTime(result.Year, result.Month, result.Day, result.Hour, useCurrentTime ? 0 : result.Minute, 0);
         }
 
         [SharePointPermission(SecurityAction.Demand, ObjectModel = true)]
@@ -246,9 +246,9 @@ namespace TalleNo
                 // when a new item is first loaded.
                 if (base.List.BaseTemplate == SPListTemplateType.Events)
                 {
-                    bool flag2 = !this.Page.IsPostBack && (base.ControlMode == SPControlMode.New);
+                    bool initFields = !this.Page.IsPostBack && (base.ControlMode == SPControlMode.New);
                     ScriptLink.RegisterOnDemand(this.Page, "SP.UI.ApplicationPages.Calendar.js", false);
-                    string startupScript = "function _spAttachWelteraDateTimeFields(a1, a2, a3, a4){var fn = function(){SP.UI.ApplicationPages.WelteraDateTimeFields.ensureInstance();" + (flag2 ? "SP.UI.ApplicationPages.WelteraDateTimeFields.init(a1, a2, a3, a4);" : string.Empty) + "};var defd;try {defd = typeof(SP.UI.ApplicationPages.WelteraDateTimeFields);} catch (e) {defd = 'undefined'}EnsureScript('SP.UI.ApplicationPages.Calendar.js', defd, fn );}_spBodyOnLoadFunctionNames.push('_spAttachWelteraDateTimeFields');";
+                    string startupScript = "function _spAttachWelteraDateTimeFields(a1, a2, a3, a4){var fn = function(){SP.UI.ApplicationPages.WelteraDateTimeFields.ensureInstance();" + (initFields ? "SP.UI.ApplicationPages.WelteraDateTimeFields.init(a1, a2, a3, a4);" : string.Empty) + "};var defd;try {defd = typeof(SP.UI.ApplicationPages.WelteraDateTimeFields);} catch (e) {defd = 'undefined'}EnsureScript('SP.UI.ApplicationPages.Calendar.js', defd, fn );}_spBodyOnLoadFunctionNames.push('_spAttachWelteraDateTimeFields');";
                     this.Page.ClientScript.RegisterStartupScript(typeof(WelteraDateTimeField), "WelteraDateTimeField_Script", startupScript, true);
                 }
             }
@@ -297,19 +297,19 @@ namespace TalleNo
                 // are not recurring.
                 if ((List.BaseTemplate == SPListTemplateType.Events) && (Field.Id == SPBuiltInFieldId.EndDate) && IsValid && !this.IsRecurrence)
                 {
-                    DateTime? nullable = null;
+                    DateTime? startDate = null;
                     DateTime dateValue = this.GetDateValue(this);
                     foreach (Control control in this.FieldControlCollection)
                     {
-                        WelteraDateTimeFieldControl control2 = control as WelteraDateTimeFieldControl;
-                        if ((control2 != null) && (control2.Field.Id == SPBuiltInFieldId.StartDate))
+                        WelteraDateTimeFieldControl dateControl = control as WelteraDateTimeFieldControl;
+                        if (dateControl != null && dateControl.Field.Id == SPBuiltInFieldId.StartDate)
                         {
-                            nullable = new DateTime?(this.GetDateValue(control2));
+                            startDate = this.GetDateValue(dateControl);
                         }
                     }
-                    // When no start-date control is found, nullable stays empty and no error is
+                    // When no start-date control is found, startDate stays empty and no error is
                     // raised.
-                    if (nullable.HasValue && (dateValue < nullable.GetValueOrDefault()))
+                    if (startDate.HasValue && dateValue < startDate.Value)
                     {
                         this.IsValid = false;
                         base.ErrorMessage = SPResource.GetString("StartDateAfterEndDate", new object[0]);
@@ -334,8 +334,8 @@ namespace TalleNo
                             // The recurrence field copies its value into the item before it is
                             // inspected.
                             field.UpdateFieldValueInItem();
-                            RecurrenceDataControl control2 = (RecurrenceDataControl)field.TemplateContainer.FindControl("RecurrenceDataField");
-                            if (!control2.Visible)
+                            RecurrenceDataControl dataControl = (RecurrenceDataControl)field.TemplateContainer.FindControl("RecurrenceDataField");
+                            if (!dataControl.Visible)
                             {
                                 break;
                             }
