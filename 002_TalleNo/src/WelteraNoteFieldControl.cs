@@ -150,7 +150,7 @@ namespace TalleNo
                 base.Validate();
                 // In document libraries the text is capped at 255 characters unless unlimited
                 // length is enabled; exactly 255 passes, 256 fails.
-                if (this.List != null && this.List.BaseType == SPBaseType.DocumentLibrary && this.Field != null && (!((SPFieldMultiLineText)this.Field).UnlimitedLengthInDocumentLibrary && (this.Text != null && (long)(this.Text.Length) > (long)255)))
+                if (this.List != null && this.List.BaseType == SPBaseType.DocumentLibrary && this.Field != null && (!((SPFieldMultiLineText)this.Field).UnlimitedLengthInDocumentLibrary && (this.Text != null && this.Text.Length > 255)))
                 {
                     base.ErrorMessage = SPResource.GetString("InputLengthGreaterThanMaxLength", new object[] { 255 });
                     base.IsValid = false;
