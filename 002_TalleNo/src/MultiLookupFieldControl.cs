@@ -14,13 +14,13 @@ namespace TalleNo
                 EnsureChildControls();
                 // Each selected row gives [key, display]; the key must parse as an int to build an
                 // SPFieldLookupValue.
-                List<object> keys = WelteraCtrl.GridView.GetSelectedFieldValues(KeyID, ShowField);
-                if (keys.Count == 0) return null;
+                List<object> rows = WelteraCtrl.GridView.GetSelectedFieldValues(KeyID, ShowField);
+                if (rows.Count == 0) return null;
                 else
                 {
-                    SPFieldLookupValueCollection so = new SPFieldLookupValueCollection();
-                    foreach (object[] k in keys) so.Add(new SPFieldLookupValue(int.Parse(k[0].ToString()), k[1].ToString()));
-                    return so;
+                    SPFieldLookupValueCollection values = new SPFieldLookupValueCollection();
+                    foreach (object[] row in rows) values.Add(new SPFieldLookupValue(int.Parse(row[0].ToString()), row[1].ToString()));
+                    return values;
                 }
             }
             set
