@@ -39,10 +39,10 @@ namespace TalleNo
                 {
                     LookupPlusField lField = (LookupPlusField)Field;
                     WelteraDropDown = (ASPxGridLookup)this.TemplateContainer.FindControl(ServerControl);
-                    ds = ((WelteraDataSource)this.TemplateContainer.FindControl("AZUxDataSource"));
-                    ASPxHyperLink visualizer = (ASPxHyperLink)this.TemplateContainer.FindControl("AZUxHyperLink");
-                    ASPxButton extrabtn = null;
-                    if (WelteraCtrl != null) extrabtn = ((ASPxButton)((ASPxGridView)WelteraCtrl.GridView).FindStatusBarTemplateControl("AZUxCloseBtn"));
+                    ds = (WelteraDataSource)this.TemplateContainer.FindControl("AZUxDataSource");
+                    ASPxHyperLink addNewLink = (ASPxHyperLink)this.TemplateContainer.FindControl("AZUxHyperLink");
+                    ASPxButton closeButton = null;
+                    if (WelteraCtrl != null) closeButton = (ASPxButton)WelteraCtrl.GridView.FindStatusBarTemplateControl("AZUxCloseBtn");
 
                     if (WelteraDropDown == null)
                     {
@@ -69,16 +69,16 @@ namespace TalleNo
                     if (ds != null)
                     {
                         WelteraCtrl.KeyFieldName = KeyID;
-                        ((ASPxGridView)WelteraCtrl.GridView).KeyFieldName = WelteraCtrl.KeyFieldName;
-                        ((ASPxGridView)WelteraCtrl.GridView).PreviewFieldName = ShowField;
-                        ((ASPxGridView)WelteraCtrl.GridView).SettingsPager.PageSize = 50;
+                        WelteraCtrl.GridView.KeyFieldName = WelteraCtrl.KeyFieldName;
+                        WelteraCtrl.GridView.PreviewFieldName = ShowField;
+                        WelteraCtrl.GridView.SettingsPager.PageSize = 50;
                         WelteraCtrl.ClientInstanceName = WelteraCtrl.ClientID;
                         WelteraCtrl.GridView.Width = 450;
-                        ((ASPxGridView)WelteraCtrl.GridView).Settings.ShowFilterRow = true;
-                        ((ASPxGridView)WelteraCtrl.GridView).Settings.ShowStatusBar = GridViewStatusBarMode.Visible;
-                        ((ASPxGridView)WelteraCtrl.GridView).SettingsBehavior.AllowFocusedRow = true;
-                        ((ASPxGridView)WelteraCtrl.GridView).Settings.VerticalScrollBarStyle = GridViewVerticalScrollBarStyle.Standard;
-                        ((ASPxGridView)WelteraCtrl.GridView).Settings.VerticalScrollBarMode = DevExpress.Web.ASPxClasses.ScrollBarMode.Visible;
+                        WelteraCtrl.GridView.Settings.ShowFilterRow = true;
+                        WelteraCtrl.GridView.Settings.ShowStatusBar = GridViewStatusBarMode.Visible;
+                        WelteraCtrl.GridView.SettingsBehavior.AllowFocusedRow = true;
+                        WelteraCtrl.GridView.Settings.VerticalScrollBarStyle = GridViewVerticalScrollBarStyle.Standard;
+                        WelteraCtrl.GridView.Settings.VerticalScrollBarMode = DevExpress.Web.ASPxClasses.ScrollBarMode.Visible;
 
                         ds.AllowDelete = true; ds.AllowInsert = true; ds.AllowUpdate = true;
                         if (!string.IsNullOrEmpty(lField.ListViewFilter))
@@ -108,7 +108,7 @@ namespace TalleNo
                             ListUrl = Config.GetRootSite(listWeb.Url) + listWeb.Lists[new Guid(ds.ListId)].DefaultNewFormUrl;
                         }
 
-                        ((ASPxGridView)WelteraCtrl.GridView).CustomCallback += new ASPxGridViewCustomCallbackEventHandler(WelteraCtrl_CustomCallback);
+                        WelteraCtrl.GridView.CustomCallback += new ASPxGridViewCustomCallbackEventHandler(WelteraCtrl_CustomCallback);
 
                         string cmd = "bind";
                         if (!string.IsNullOrEmpty(lField.cascadeList) && !string.IsNullOrEmpty(lField.MasterCascadeList))
@@ -137,15 +137,15 @@ namespace TalleNo
                         // After the add-new-item dialog closes with OK, the grid is rebound with
                         // cmd, so a cascading child gets "none" and keeps its current filter
                         // rather than rebinding unfiltered.
-                        if (visualizer != null && !string.IsNullOrEmpty(ListUrl))
+                        if (addNewLink != null && !string.IsNullOrEmpty(ListUrl))
                         {
                             // 1033 is used as the language only when no web is available.
-                            uint lcid = (this.Web == null ? 1033 : (uint)this.Web.Language);
+                            uint lcid = (this.Web == null ? 1033 : this.Web.Language);
                             if (string.IsNullOrEmpty(lField.AddNewItem))
-                                visualizer.Text = new Localization().Trans("$resources:CreateItem", "WELTERA.LookupField", lcid);
-                            else visualizer.Text = lField.AddNewItem;
-                            visualizer.NavigateUrl = "javascript:void(0);";
-                            visualizer.ClientSideEvents.Click = @"function (s, e) {
+                                addNewLink.Text = new Localization().Trans("$resources:CreateItem", "WELTERA.LookupField", lcid);
+                            else addNewLink.Text = lField.AddNewItem;
+                            addNewLink.NavigateUrl = "javascript:void(0);";
+                            addNewLink.ClientSideEvents.Click = @"function (s, e) {
               var dialogOptions = SP.UI.$create_DialogOptions();
               dialogOptions.url = '" + ListUrl + @"?DisableRedirect=true';
               dialogOptions.width = 750; 
@@ -161,13 +161,13 @@ namespace TalleNo
           }";
                         }
 
-                        if (extrabtn != null)
+                        if (closeButton != null)
                         {
-                            extrabtn.Text = "Close";
-                            extrabtn.UseSubmitBehavior = false;
+                            closeButton.Text = "Close";
+                            closeButton.UseSubmitBehavior = false;
                             // ConfirmCurrentSelection comes before HideDropDown so that checked
                             // rows are taken into the editor text before the list closes.
-                            extrabtn.ClientSideEvents.Click = string.Format("function(s, e){{ {0}.ConfirmCurrentSelection(); {0}.HideDropDown(); }}",
+                            closeButton.ClientSideEvents.Click = string.Format("function(s, e){{ {0}.ConfirmCurrentSelection(); {0}.HideDropDown(); }}",
                         this.WelteraCtrl.ClientInstanceName);
                         }
 
@@ -192,30 +192,30 @@ namespace TalleNo
                             // OtherColumns has the form "name,name:caption,..."; for example
                             // "Price:Cost,Qty" gives a column Price captioned Cost and a column
                             // Qty.
-                            string[] lang = lField.OtherColumns.Split(separator);
-                            string rn = "";
-                            for (int i = 0; i < lang.Length; i++)
+                            string[] columns = lField.OtherColumns.Split(separator);
+                            string columnName = "";
+                            for (int i = 0; i < columns.Length; i++)
                             {
-                                rn = lang[i];
+                                columnName = columns[i];
                                 Field f;
-                                if (lang[i].Contains(iSeparator))
+                                if (columns[i].Contains(iSeparator))
                                 {
-                                    string[] ls = lang[i].Split(iSeparator);
-                                    rn = ls[0].Trim();
-                                    f = new Field(SPHttpUtility.HtmlDecode(rn));
-                                    WelteraCtrl.Columns.Add(new GridViewDataColumn { FieldName = f.Name, Caption = SPHttpUtility.HtmlDecode(ls[1].Trim()) });
+                                    string[] parts = columns[i].Split(iSeparator);
+                                    columnName = parts[0].Trim();
+                                    f = new Field(SPHttpUtility.HtmlDecode(columnName));
+                                    WelteraCtrl.Columns.Add(new GridViewDataColumn { FieldName = f.Name, Caption = SPHttpUtility.HtmlDecode(parts[1].Trim()) });
                                 }
                                 else
                                 {
-                                    f = new Field(SPHttpUtility.HtmlDecode(rn));
+                                    f = new Field(SPHttpUtility.HtmlDecode(columnName));
                                 }
 
                                 // The display column was already added above, so a repeat of it in
                                 // OtherColumns is skipped.
-                                if (this.WelteraCtrl.GridView.PreviewFieldName != rn)
+                                if (this.WelteraCtrl.GridView.PreviewFieldName != columnName)
                                     ds.Fields.Add(f);
 
-                                if (rn == this.WelteraCtrl.GridView.KeyFieldName)
+                                if (columnName == this.WelteraCtrl.GridView.KeyFieldName)
                                     IsIdkeyVisible = true;
                             }
                         }
@@ -250,16 +250,16 @@ namespace TalleNo
             // DataBound events and is then moved to the first position.
             if (WelteraCtrl != null && ((LookupPlusField)Field).AllowMultipleValues)
             {
-                bool hasSelcol = true;
+                bool selcolMissing = true;
                 for (int i = 0; i < WelteraCtrl.Columns.Count; i++)
                 {
                     if (selcolCaption == WelteraCtrl.Columns[i].Caption)
                     {
-                        hasSelcol = false;
+                        selcolMissing = false;
                         break;
                     }
                 }
-                if (hasSelcol)
+                if (selcolMissing)
                 {
                     GridViewCommandColumn colSelect = new GridViewCommandColumn();
                     colSelect.Caption = selcolCaption;
@@ -280,22 +280,22 @@ namespace TalleNo
 
         private void SetControlDefault()
         {
-            columnHide(WelteraCtrl.GridView.KeyFieldName, IsIdkeyVisible);
+            SetColumnVisible(WelteraCtrl.GridView.KeyFieldName, IsIdkeyVisible);
 
-            columnHide("Created", false);
-            columnHide("Modified", false);
+            SetColumnVisible("Created", false);
+            SetColumnVisible("Modified", false);
         }
 
         /// <summary>
         /// A column that the data source does not supply makes the indexer throw; the exception is
         /// swallowed so a missing column is simply ignored.
         /// </summary>
-        private void columnHide(string name, bool value)
+        private void SetColumnVisible(string name, bool visible)
         {
             if (WelteraCtrl == null) return;
             try
             {
-                WelteraCtrl.Columns[name].SetColVisible(value);
+                WelteraCtrl.Columns[name].SetColVisible(visible);
             }
             catch { }
         }
@@ -356,22 +356,22 @@ namespace TalleNo
                 {
                     try
                     {
-                        Guid l = new Guid(lField.LookupList);
-                        return l.ToString("B");
+                        Guid listGuid = new Guid(lField.LookupList);
+                        return listGuid.ToString("B");
                     }
                     catch
                     {
-                        SPWeb l_web;
+                        SPWeb listWeb;
                         // m_webForeign is set only after WebUrl has been read, so whether a name
                         // is resolved in the foreign web depends on the order of these reads.
-                        if (m_webForeign != null) l_web = m_webForeign;
-                        else l_web = Web;
+                        if (m_webForeign != null) listWeb = m_webForeign;
+                        else listWeb = Web;
                         string listname = lField.LookupList;
                         if (listname.Contains("/")) listname = listname.Substring(listname.LastIndexOf('/') + 1);
-                        SPList l = l_web.Lists[listname];
-                        if (l != null)
+                        SPList list = listWeb.Lists[listname];
+                        if (list != null)
                         {
-                            return l.ID.ToString("B");
+                            return list.ID.ToString("B");
                         }
                     }
                 }
@@ -384,7 +384,7 @@ namespace TalleNo
             get
             {
                 LookupPlusField lField = (LookupPlusField)Field;
-                string webUrl = (this.Web.Url);
+                string webUrl = this.Web.Url;
                 SPWeb targetWeb = this.Web;
                 // This scope makes an access failure on the foreign web throw instead of
                 // redirecting, so the catch blocks below can handle it.
@@ -483,7 +483,7 @@ namespace TalleNo
             get
             {
                 if (_ShowField != null) return _ShowField;
-                LookupPlusField f = ((LookupPlusField)Field);
+                LookupPlusField f = (LookupPlusField)Field;
                 string fieldName = f.LookupField;
                 if (string.IsNullOrEmpty(fieldName)) _ShowField = defaultField;
                 else _ShowField = f.getFieldNameByID(fieldName);
@@ -497,7 +497,7 @@ namespace TalleNo
             {
                 EnsureChildControls();
                 if (ControlMode == SPControlMode.Display) return ItemFieldValue;
-                LookupPlusField f = ((LookupPlusField)Field);
+                LookupPlusField f = (LookupPlusField)Field;
                 if (f == null) return null;
 
                 object[] values = null;
@@ -520,7 +520,7 @@ namespace TalleNo
         {
             get
             {
-                return ("LookupPlusFieldControl");
+                return "LookupPlusFieldControl";
             }
         }
 
@@ -560,10 +560,10 @@ namespace TalleNo
                     string strValue = value.ToString();
                     // Lookup strings use the form "id;#text", as in "12;#Paris", which gives 12;
                     // text without ";#" is parsed as a plain number.
-                    int semicon = strValue.IndexOf(";#", StringComparison.Ordinal);
-                    if ((semicon > 0))
+                    int semicolon = strValue.IndexOf(";#", StringComparison.Ordinal);
+                    if (semicolon > 0)
                     {
-                        id = ParseLookupId(strValue.Substring(0, semicon));
+                        id = ParseLookupId(strValue.Substring(0, semicolon));
                     }
                     else
                     {
