@@ -199,11 +199,11 @@ namespace TalleNo
                 bool bMult = base.AllowMultipleValues;
                 // An explicit Mult attribute overrides the base value; text that does not parse as
                 // a bool gives false, not the base value.
-                object _AllowMultipleValues = GetFieldAttribute("Mult");
+                object multAttribute = GetFieldAttribute("Mult");
 
-                if (_AllowMultipleValues != null && !string.IsNullOrEmpty(_AllowMultipleValues.ToString()))
+                if (multAttribute != null && !string.IsNullOrEmpty(multAttribute.ToString()))
                 {
-                    try { bMult = bool.Parse(_AllowMultipleValues.ToString()); }
+                    try { bMult = bool.Parse(multAttribute.ToString()); }
                     catch { bMult = false; }
                 }
                 return bMult;
@@ -573,7 +573,7 @@ namespace TalleNo
                 try { return new Guid(this.LookupField).ToString(); }
                 catch { }
                 SPField field = null;
-                SPList list = GetListID(this.LookupList);
+                SPList list = GetList(this.LookupList);
                 if (list != null)
                 {
                     // GetField throws when no display or internal name matches.
@@ -592,7 +592,7 @@ namespace TalleNo
         /// <summary>
         /// get the list from its id, title or url, in the lookup web
         /// </summary>
-        private SPList GetListID(string lst)
+        private SPList GetList(string lst)
         {
             SPList looklist = null;
             // A value that is not a GUID and contains a slash, such as a list URL, is cut to its
@@ -645,7 +645,7 @@ namespace TalleNo
             try { id = new Guid(fieldID); }
             catch { return fieldID; }
             SPField field = null;
-            SPList list = GetListID(this.LookupList);
+            SPList list = GetList(this.LookupList);
             if (list != null)
             {
                 try { field = list.Fields[id]; }
@@ -670,7 +670,7 @@ namespace TalleNo
                 {
                     try { return new Guid(listName).ToString(); }
                     catch { }
-                    SPList list = GetListID(listName);
+                    SPList list = GetList(listName);
                     if (list != null)
                         return list.ID.ToString();
                 }
