@@ -54,7 +54,7 @@ namespace TalleNo
                 {
                     if (this.Value == null || this.Value.ToString().Length == 0)
                     {
-                        base.ErrorMessage = SPResource.GetString("MissingRequiredField", new object[0]);
+                        base.ErrorMessage = SPResource.GetString("MissingRequiredField");
                         base.IsValid = false;
                         // Returns early so that the required-field message is not replaced by the
                         // length check below.
@@ -81,7 +81,7 @@ namespace TalleNo
                 // An empty or null text falls back to the SharePoint resource string.
                 if (this.m_fillInOptionText == null || this.m_fillInOptionText.Length == 0)
                 {
-                    this.m_fillInOptionText = SPResource.GetString("ChoiceFieldFillInChoiceText", new object[0]);
+                    this.m_fillInOptionText = SPResource.GetString("ChoiceFieldFillInChoiceText");
                 }
                 return this.m_fillInOptionText;
             }

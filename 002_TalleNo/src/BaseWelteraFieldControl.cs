@@ -756,13 +756,13 @@ namespace TalleNo
                 catch (FormatException)
                 {
                     base.IsValid = false;
-                    base.ErrorMessage = SPResource.GetString("NumberIncorrectFormat", new object[0]);
+                    base.ErrorMessage = SPResource.GetString("NumberIncorrectFormat");
                     return;
                 }
                 catch (OverflowException)
                 {
                     base.IsValid = false;
-                    base.ErrorMessage = SPResource.GetString("NumberFieldValueOverflow", new object[0]);
+                    base.ErrorMessage = SPResource.GetString("NumberFieldValueOverflow");
                     return;
                 }
                 CultureInfo currentCulture = Thread.CurrentThread.CurrentCulture;

@@ -121,7 +121,7 @@ namespace TalleNo
             }
             if (fieldValue == null || (!(fieldValue is DateTime)))
             {
-                throw new ArgumentException(SPResource.GetString("WelteraDateTimeFieldInvalidValue", new object[0]));
+                throw new ArgumentException(SPResource.GetString("WelteraDateTimeFieldInvalidValue"));
             }
             return (DateTime)fieldValue;
         }
@@ -312,7 +312,7 @@ namespace TalleNo
                     if (startDate.HasValue && dateValue < startDate.Value)
                     {
                         this.IsValid = false;
-                        base.ErrorMessage = SPResource.GetString("StartDateAfterEndDate", new object[0]);
+                        base.ErrorMessage = SPResource.GetString("StartDateAfterEndDate");
                     }
                 }
             }

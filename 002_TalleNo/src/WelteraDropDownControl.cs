@@ -67,7 +67,7 @@ namespace TalleNo
 
                 if (welteraField.FillInChoice)
                 {
-                    this.WelteraEdit.ToolTip = this.WelteraEdit.ToolTip + ": " + SPHttpUtility.NoEncode(SPResource.GetString("DropDownChoiceDropDownToolTip", new object[0]));
+                    this.WelteraEdit.ToolTip = this.WelteraEdit.ToolTip + ": " + SPHttpUtility.NoEncode(SPResource.GetString("DropDownChoiceDropDownToolTip"));
                 }
                 if (!string.IsNullOrEmpty(welteraField.ToolTip))
                 {
@@ -91,14 +91,14 @@ namespace TalleNo
                     this.m_dropDownButton = new ASPxRadioButton();
                     this.m_dropDownButton.ID = "DropDownButton";
                     this.m_dropDownButton.GroupName = "FillInButton";
-                    this.m_dropDownButton.ToolTip = SPHttpUtility.NoEncode(welteraField.Title + ": " + SPResource.GetString("DropDownChoiceButtonToolTip", new object[0]));
+                    this.m_dropDownButton.ToolTip = SPHttpUtility.NoEncode(welteraField.Title + ": " + SPResource.GetString("DropDownChoiceButtonToolTip"));
                     this.Controls.Add(this.m_dropDownButton);
                     this.m_dropDownButtonLabel = new HtmlGenericControl("label");
                     this.m_dropDownButtonLabel.Attributes["class"] = "ms-hidden";
                     // The label's for attribute must use the radio button's client id, so the
                     // button is created before the label.
                     this.m_dropDownButtonLabel.Attributes["for"] = this.m_dropDownButton.ClientID;
-                    this.m_dropDownButtonLabel.InnerHtml = SPHttpUtility.HtmlEncode(welteraField.Title + ": " + SPResource.GetString("DropDownChoiceButtonToolTip", new object[0]));
+                    this.m_dropDownButtonLabel.InnerHtml = SPHttpUtility.HtmlEncode(welteraField.Title + ": " + SPResource.GetString("DropDownChoiceButtonToolTip"));
                     this.Controls.Add(m_dropDownButtonLabel);
                     this.m_fillInButton = new ASPxRadioButton();
                     this.m_fillInButton.ID = "FillInButton";
