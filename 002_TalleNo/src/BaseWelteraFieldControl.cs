@@ -612,7 +612,7 @@ namespace TalleNo
                 // Clear Old Controls
                 Controls.Clear();                
                 WelteraEdit.ID = "AZUxTextBox";
-                WelteraEdit.TabIndex = (short)base.TabIndex;
+                WelteraEdit.TabIndex = base.TabIndex;
                 WelteraEdit.CssClass = CssClass;
                 WelteraEdit.ToolTip = SPHttpUtility.NoEncode(myField.Title);
                 // Propiedades Especificas
