@@ -233,7 +233,7 @@ namespace TalleNo
                         // "b".
                         if (list.Count > 0)
                         {
-                            StringBuilder builder = new StringBuilder(0xff);
+                            StringBuilder builder = new StringBuilder(255);
                             index = 0;
                             while (index < list.Count)
                             {
