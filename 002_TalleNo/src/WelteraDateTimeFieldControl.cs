@@ -254,8 +254,8 @@ namespace TalleNo
             }
             if ((ControlMode == SPControlMode.New) && !Page.IsPostBack && Field != null)
             {
-                ASPxDateEdit dt = (ASPxDateEdit)TemplateContainer.FindControl(ServerControl);
-                if (dt != null)
+                ASPxDateEdit dateEdit = (ASPxDateEdit)TemplateContainer.FindControl(ServerControl);
+                if (dateEdit != null)
                 {
                     if (Field.InternalName == CallTimeFieldName && List.BaseTemplate == SPListTemplateType.CallTrack)
                     {
@@ -263,7 +263,7 @@ namespace TalleNo
                         // The call time is rounded down to a 5-minute step, e.g. 14:37 becomes
                         // 14:35.
                         DateTime tdNowSUp = new DateTime(tdNow.Year, tdNow.Month, tdNow.Day, tdNow.Hour, tdNow.Minute - tdNow.Minute % 5, 0);
-                        dt.Date = tdNowSUp;
+                        dateEdit.Date = tdNowSUp;
                     }
                     else if (Field.InternalName == DueDateFieldName && List.BaseTemplate == SPListTemplateType.Circulation)
                     {
@@ -273,7 +273,7 @@ namespace TalleNo
                         DateTime ldtNew = new DateTime(ldtNow.Year, ldtNow.Month, ldtNow.Day, ItemContext.RegionalSettings.WorkDayEndHour / 60, 0, 0);
                         ldtNew = ldtNew.AddDays(7);
                         SPTimeZone timezone = ItemContext.RegionalSettings.TimeZone;
-                        dt.Date = timezone.LocalTimeToUTC(ldtNew);
+                        dateEdit.Date = timezone.LocalTimeToUTC(ldtNew);
                     }
                 }
             }
