@@ -314,7 +314,7 @@ namespace TalleNo
                     // the grid is only rebound.
                     if(param.Length>1)
                     {
-                        Guid g = Guid.Empty;
+                        Guid fieldGuid = Guid.Empty;
                         bool isGuid = false;
                         try
                         {
@@ -324,13 +324,13 @@ namespace TalleNo
                             {
                                 if (param[0].Contains("-"))
                                 {
-                                    g = new Guid(param[0]);
+                                    fieldGuid = new Guid(param[0]);
                                     isGuid = true;
                                 }
                             }
                         }
                         catch { }
-                        if (isGuid) ds.CascadeFilter = string.Format("<Eq> <FieldRef ID=\"{0}\" LookupId='True' /> <Value Type='Lookup'>{1}</Value> </Eq>", g.ToString("B"), SPHttpUtility.HtmlEncode(param[1]));
+                        if (isGuid) ds.CascadeFilter = string.Format("<Eq> <FieldRef ID=\"{0}\" LookupId='True' /> <Value Type='Lookup'>{1}</Value> </Eq>", fieldGuid.ToString("B"), SPHttpUtility.HtmlEncode(param[1]));
                         else ds.CascadeFilter = string.Format("<Eq> <FieldRef Name='{0}' LookupId='True' /> <Value Type='Lookup'>{1}</Value> </Eq>", SPHttpUtility.HtmlEncode(param[0]), SPHttpUtility.HtmlEncode(param[1]));
                     }
                     WelteraCtrl.DataBind();
